@@ -1,0 +1,90 @@
+using AFramework;
+using Stickman.Config;
+using Stickman.Manager;
+using System;
+using UnityEngine;
+
+namespace Stickman.Item
+{
+    [Serializable]
+    public class EquipmentData : ItemData
+    {
+        public int UpgradeLevel;
+        public int[] CharacterRequirement;
+
+        public bool IsViewed;
+
+        /// <summary>
+        /// Not public, so JsonUtility does not save it; Refresh rebuilds it after loading.
+        /// </summary>
+        private ItemEffectData[] mEffectsValue;
+        public EquipmentData()
+        {
+        }
+        public ItemEffectData[] EffectsValue
+        {
+            get { return mEffectsValue; }
+        }
+
+        public void Equip()
+        {
+            SingletonMono<InventoryManager>.instance.EquipItem(this);
+        }
+        public void Discard()
+        {
+            SingletonMono<InventoryManager>.instance.DiscardItem(this);
+        }
+        public void View()
+        {
+            if (!IsViewed)
+            {
+                IsViewed = true;
+                // CharacterRequirement[0] is the owning hero, and its equipment notice is
+                // recomputed once the item is marked as seen.
+                SingletonMono<InventoryManager>.instance.UpdateEquipmentNotice(CharacterRequirement[0]);
+            }
+        }
+
+        /// <summary>
+        /// Runs only once; it turns rolls of 1 to 10000 in Effects into design values inside each
+        /// template range.
+        /// </summary>
+        public void Refresh()
+        {
+            if (mEffectsValue != null)
+                return;
+
+            mEffectsValue = new ItemEffectData[Effects.Count];
+            EquipmentEffectTemplate[] beautyDesign = Singleton<ConfigManager>.instance.mConfigEquipmentTemplate.GetConfig(TemplateId).Effects;
+            for (int i = 0; i < mEffectsValue.Length; i++)
+            {
+                mEffectsValue[i] = new ItemEffectData();
+                mEffectsValue[i].Name = Effects[i].Name;
+                for (int j = 0; j < beautyDesign.Length; j++)
+                {
+                    if (Effects[i].Name == beautyDesign[j].Name)
+                    {
+                        if (beautyDesign[j].Amount != null)
+                        {
+                            // Maps a roll linearly into the [min, max] range, e.g. range 10 to 30
+                            // with roll 5000 gives 20.
+                            mEffectsValue[i].Amount = beautyDesign[j].Amount[0] + Mathf.RoundToInt(((float)beautyDesign[j].Amount[1] - (float)beautyDesign[j].Amount[0]) * Effects[i].Amount / 10000f);
+                        }
+                        if (beautyDesign[j].Percentage != null)
+                        {
+                            mEffectsValue[i].Percentage = beautyDesign[j].Percentage[0] + Mathf.RoundToInt(((float)beautyDesign[j].Percentage[1] - (float)beautyDesign[j].Percentage[0]) * Effects[i].Percentage / 10000f);
+                            // Rounds the percentage down to a multiple of Beauty, e.g. 27 with
+                            // Beauty 5 gives 25; a Beauty of 0 throws.
+                            mEffectsValue[i].Percentage -= mEffectsValue[i].Percentage % beautyDesign[j].Beauty;
+                        }
+                        if (beautyDesign[j].Duration != null)
+                        {
+                            mEffectsValue[i].Duration = beautyDesign[j].Duration[0] + Mathf.RoundToInt((beautyDesign[j].Duration[1] - beautyDesign[j].Duration[0]) * Effects[i].Duration / 10000f);
+                        }
+                        break;
+                    }
+                }
+            }
+        }
+    }
+}
