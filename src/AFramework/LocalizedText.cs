@@ -63,7 +63,7 @@ namespace AFramework
             Parse(m_args);
         }
 
-        public void ChangeText(string newKey, object[] newArgs)
+        public void ChangeText(string newKey, params object[] newArgs)
         {
             m_key = newKey;
             m_args = newArgs;
@@ -74,7 +74,7 @@ namespace AFramework
         /// The args replace the stored ones. Null or empty shows the raw value unformatted, so
         /// braces stay literal. Example: "Level {0}" with {5} gives "Level 5".
         /// </summary>
-        public void Parse(object[] args)
+        public void Parse(params object[] args)
         {
             if (!m_text)
             {

@@ -18,7 +18,8 @@ namespace AFramework
         public enum ETutorialEventTrigger
         {
             StartTutorial,
-            CompleteTutorial
+            CompleteTutorial,
+            OPEN_POPUP
         }
 
         /// <summary>
@@ -583,7 +584,7 @@ namespace AFramework
         /// <summary>
         /// An ID already running or queued is ignored. Completed IDs are not filtered here.
         /// </summary>
-        public void TriggerTutorial(int _id, Action _onStart = null, Action _onDone = null, Action[] _onTouch = null)
+        public void TriggerTutorial(int _id, Action _onStart = null, Action _onDone = null, params Action[] _onTouch)
         {
             if (mCurrentTutorial != null && mCurrentTutorial.ID == _id)
                 return;

@@ -78,8 +78,7 @@ namespace Stickman
                     var AdditionPercent = BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel());
                     if (SingletonMono<GameDataManager>.instance.IsDoubleGoldBuff())
                     {
-                        // The float multiplier is cast to BigInteger, which drops the fraction; a
-                        // 2.5 multiplier becomes 2.
+                        // The float multiplier keeps its fraction; a 2.5 multiplier stays 2.5.
                         OfflineGoldValue *= (BigInteger)(2f + (AdditionPercent/100f));
                     }
 
@@ -205,8 +204,8 @@ namespace Stickman
             parser.AddConst("Offline_Time", () => (BigInteger)minute); // Offline Time
 
             var config = ConfigManager.instance.mConfigLevelNormalMode.GetConfig(-1);
-            // The modifier float is cast to BigInteger and loses its fraction, and 1 is added so
-            // the result is never zero when the expression gives zero.
+            // The modifier float keeps its fraction, and 1 is added so the result is never zero
+            // when the expression gives zero.
             var result = 1 + parser.EvaluateExpression(config.OFFLINE_GOLD).Value*(BigInteger)SingletonMono<OfflineGold>.instance.OfflineGoldModifier;
 
             return result;

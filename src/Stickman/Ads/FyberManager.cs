@@ -226,6 +226,13 @@ namespace Stickman.Ads
 
 		public void PlayRewardVideo(Action<AdsManager.AdsVideoEndError> callback)
 		{
+			if (mVideoAd == null)
+			{
+				if (callback != null) callback(AdsManager.AdsVideoEndError.UserCancel);
+				return;
+			}
+			OnAdsVideoEnd = callback;
+			mVideoAd.Start();
 		}
 
 		public bool IsVideoAvaiable()

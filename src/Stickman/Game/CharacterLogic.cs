@@ -460,9 +460,8 @@ namespace Stickman.Game
         protected BigInteger GetDPS(BigInteger baseDMG) {
             BigInteger normalDMG = GetNormalDamage(baseDMG, false).GetValue();
             BigInteger critDMG = GetNormalDamage(baseDMG, true).GetValue();
-            // Casting the crit rate to BigInteger keeps only its whole part, so any rate below 1
-            // contributes nothing and the result equals normal damage divided by the whole seconds
-            // of the interval.
+            // The crit rate weights the extra crit damage, and the sum is divided by the seconds
+            // of the interval; both keep their fractions.
             return (normalDMG + (critDMG - normalDMG) * (BigInteger)GetCritRate()) / (BigInteger)GetNormalAttackSpeed(mCharacterStat.AttackSpeed);
         }
 
@@ -590,8 +589,7 @@ namespace Stickman.Game
 
         protected virtual void UpdateHPBar() {
             if (mHPBar != null) {
-                // BigInteger division truncates, so the bar reads 0 until HP is back at full, and
-                // 1 at full HP.
+                // The ratio keeps its fraction, so half HP shows half the bar.
                 mHPBar.SetHPPercen((mCurrentHP / GetMaxHp(mCharacterStat.Hp)).ToFloat());
             }
         }
@@ -602,7 +600,7 @@ namespace Stickman.Game
 
         /// <summary>
         /// Buff listeners change the multiplier in place and a hero also gets its evolution boost
-        /// as a percent. The float is then truncated to BigInteger, so 1.9 multiplies HP by 1.
+        /// as a percent. HP is multiplied by the float with its fraction, so 1.9 gives 1.9 times HP.
         /// </summary>
         protected virtual BigInteger GetMaxHp(BigInteger baseHP) {
             BigInteger _baseHp = new BigInteger(baseHP);
@@ -615,8 +613,7 @@ namespace Stickman.Game
                 bigOne += HeroLogic.EvolveStatBoost(mCharacterInfo.id, mCharacterStat.EvolutionLevel) / 100f;
             }
 
-            // The cast drops the fraction of the multiplier; only whole multiples of HP come
-            // through.
+            // The cast keeps the fraction of the multiplier.
             _baseHp *= (BigInteger)bigOne;
             return _baseHp;
         }

@@ -131,7 +131,7 @@ namespace Stickman.Game
                     GameDataManager.instance.OnTutorialInstantKill();
 
                     TutorialManager.instance.TriggerTutorial(14);
-                    GameDataManager.instance.BundleSetAvailable("bravevel.grimm.daily_boost", false);
+                    GameDataManager.instance.BundleSetAvailable(PopupAllShop_PackageTab.DailyBoostPack, false);
                 }
 
                 // The boss timer stops while a tutorial is shown; the warning appears from 25 s of

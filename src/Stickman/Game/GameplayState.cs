@@ -79,6 +79,7 @@ namespace Stickman.Game
 			SaveGameManager.instance.Load(true, true);
 
 			// init
+			TimeServer.instance.Init();
 			GameDataManager.instance.Init();
 			AchievementManager.instance.Init();
 			InventoryManager.instance.Init();
@@ -115,6 +116,11 @@ namespace Stickman.Game
 				return;
 			
 			StagesManager.instance.Update(Time.deltaTime);
+		}
+
+		void OnApplicationFocus(bool focusStatus)
+		{
+			StagesManager.instance.OnApplicationFocus(focusStatus);
 		}
 
 		public void StartRoutine(IEnumerator _routine)

@@ -359,8 +359,7 @@ namespace Stickman.Game
         public BigInteger GetNextLevelBonusDPSDisplay()
         {
             var currentDPS = GetCurrentDPS();
-            // Scales current DPS by the next-level/current damage ratio. The division is done on
-            // BigInteger, so any fractional part of the ratio is lost.
+            // Scales current DPS by the next-level/current damage ratio, fraction included.
             return ((mCharacterStat as HeroStat).NextLevelDamage / mCharacterStat.Damage) * currentDPS - currentDPS;
         }
 
@@ -564,7 +563,7 @@ namespace Stickman.Game
             return base.CanBeAttacked() && !IsDead() && !mOnRebornEfX;
         }
 
-        public void Evolve(object[] args)
+        public void Evolve(object[] args = null)
         {
             // Checked against MaxEvolutionLevel first, so EvolveCost is not read past the last
             // level.

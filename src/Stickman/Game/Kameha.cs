@@ -1,6 +1,7 @@
 using AFramework;
 using DG.Tweening;
 using Stickman.Game.Interface;
+using Stickman.Manager;
 using UnityEngine;
 
 namespace Stickman.Game

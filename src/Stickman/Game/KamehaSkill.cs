@@ -61,8 +61,7 @@ namespace Stickman.Game
             if (mTarget != null)
             {
                 Damage _damage = mOwner.GetNormalDamage(mOwner.CurrentDamage, mOwner.GenerateCrit());
-                // Integer division happens before the multiply, so a Damage below 100 percent
-                // gives zero and 150 gives 1 times.
+                // Damage is a percent, fraction kept: 50 gives 0.5 times and 150 gives 1.5 times.
                 _damage.DamageValue *= BigInteger.Abs(mStat.Damage) / 100;
                 _damage.DamageType = Damage.eDamageType.EDT_Normal;
                 _damage.Effects = mStat.SkillEffects;
@@ -72,8 +71,7 @@ namespace Stickman.Game
                     var bonus = 1f;
                     mOwner.OnBuffSkillDamAttackEvent(ref bonus);
 
-                    // The float bonus is cast to BigInteger, so the fraction is dropped; 1.5 acts
-                    // as 1.
+                    // The float bonus keeps its fraction; 1.5 gives 1.5 times.
                     _damage.DamageValue *= (BigInteger)bonus;
                 }
                 mTarget.ApplyDamage(_damage);

@@ -13,6 +13,7 @@ namespace Stickman.Manager
     /// </summary>
     public class AchievementManager : AFramework.Singleton<AchievementManager>, AFramework.ISaveData
     {
+        public enum EAchievementType { IN_THE_BAG = 8, PLUCK_CAT_BUTT = 9 }
         ////////////////////////////////////////////////////////////////////////////
         // Savedata -> Container for the player's specific data that is saved
         private AchievementDictionary mData;
@@ -46,7 +47,7 @@ namespace Stickman.Manager
         /// from not claimable to claimable, so repeated adds past the threshold don't refresh it
         /// again.
         /// </summary>
-        public void AchievementAdd(int id, long num)
+        public void AchievementAdd(int id, long num = 1)
         {
             // Negative ids are the "not found" result of FindAchievementIdByName and are ignored.
             if (id < 0)

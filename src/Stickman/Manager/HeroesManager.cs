@@ -242,7 +242,7 @@ namespace Stickman.Manager
                 mHeroes[heroID] = hero;
                 mData.HeroDataList.RemoveAll(x => x.HeroID == heroID);
                 hero.CharacterStat.EvolutionLevel = 0;
-                mData.HeroDataList.Add(hero.CharacterStat);
+                mData.HeroDataList.Add((HeroStat)hero.CharacterStat);
                 hero.gameObject.SetActive(true);
                 hero.UpdatePassiveSkill();
                 hero.OnHeroUnlocked();
@@ -268,7 +268,7 @@ namespace Stickman.Manager
                 {
                     HeroLogic hero = mNextHero2Unlock[0];
                     mHeroes[hero.CharacterInfo.id] = hero;
-                    mData.HeroDataList.Add(hero.CharacterStat);
+                    mData.HeroDataList.Add((HeroStat)hero.CharacterStat);
                     hero.gameObject.SetActive(true);
                     Debug.LogError("TODO");
                     hero.OnHeroUnlocked();
@@ -328,7 +328,7 @@ namespace Stickman.Manager
         /// The argument is not read; the leader can be picked like any other hero. Returns null
         /// when no hero can be attacked.
         /// </summary>
-        public CharacterLogic GetEnemyTarget(bool withoutLeader)
+        public CharacterLogic GetEnemyTarget(bool withoutLeader = false)
         {
             List<HeroLogic> targetList = new List<HeroLogic>();
             foreach (KeyValuePair<int, HeroLogic> hero in mHeroes)
@@ -459,7 +459,7 @@ namespace Stickman.Manager
                 {
                     // A small positive death time is set here so the hero comes back almost at
                     // once instead of waiting the whole time.
-                    heroItem.Value.CharacterStat.DeadTime = 0.01f; //hoi sinh nay
+                    ((HeroStat)heroItem.Value.CharacterStat).DeadTime = 0.01f; //hoi sinh nay
                 }
             }
         }
@@ -472,7 +472,7 @@ namespace Stickman.Manager
                 {
                     if (heroItem.Value.IsDead())
                     {
-                        heroItem.Value.CharacterStat.DeadTime = 0.01f; //hoi sinh lien
+                        ((HeroStat)heroItem.Value.CharacterStat).DeadTime = 0.01f; //hoi sinh lien
                     }
                     return;
                 }

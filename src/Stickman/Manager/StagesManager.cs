@@ -203,10 +203,10 @@ namespace Stickman.Manager
             FairyPrefab = ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Drone/Drone.prefab");
 
             if (GetCurrentLevel() >= 25)
-                SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.finger_pack", false);
+                SingletonMono<GameDataManager>.instance.BundleSetAvailable(PopupAllShop_PackageTab.FingerPack, false);
 
             if (GetCurrentLevel() >= 35)
-                SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.golden_pack", false);
+                SingletonMono<GameDataManager>.instance.BundleSetAvailable(PopupAllShop_PackageTab.GoldenPack, false);
 
             Singleton<AchievementManager>.instance.AchievementSet(AchievementType.HighestStage, GetCurrentLevel());
             Singleton<GooglePlayServiceManager>.instance.ReportScore(LeaderboardId, GetCurrentLevel());
@@ -325,7 +325,7 @@ namespace Stickman.Manager
                         }, delegate ()
                         {
                             if (GameDataManager.CheckNoelEventAvailable())
-                                SingletonMono<GameDataManager>.instance.BundleCheckDaily("bravevel.grimm.noel_pack");
+                                SingletonMono<GameDataManager>.instance.BundleCheckDaily(PopupAllShop_PackageTab.NoelPack);
                         });
                     }
 
@@ -369,13 +369,13 @@ namespace Stickman.Manager
                     if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(Tutorial_SpecialMilestone1) && GetCurrentLevel() >= 21)
                     {
                         SingletonMono<TutorialManager>.instance.TriggerTutorial(Tutorial_SpecialMilestone1);
-                        SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.finger_pack", false);
+                        SingletonMono<GameDataManager>.instance.BundleSetAvailable(PopupAllShop_PackageTab.FingerPack, false);
                     }
 
                     if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(Tutorial_SpecialMilestone2) && GetCurrentLevel() >= 41)
                     {
                         SingletonMono<TutorialManager>.instance.TriggerTutorial(Tutorial_SpecialMilestone2);
-                        SingletonMono<GameDataManager>.instance.BundleSetAvailable("bravevel.grimm.golden_pack", false);
+                        SingletonMono<GameDataManager>.instance.BundleSetAvailable(PopupAllShop_PackageTab.GoldenPack, false);
                     }
 
                     if (mCurrentMode.Data.Level >= 12)
@@ -781,7 +781,7 @@ namespace Stickman.Manager
             }
         }
 
-        void OnApplicationFocus(bool focusStatus)
+        public void OnApplicationFocus(bool focusStatus)
         {
             if (focusStatus)
             {

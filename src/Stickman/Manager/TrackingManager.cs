@@ -9,7 +9,7 @@ namespace Stickman.Manager
 /// </summary>
 public class TrackingManager : AFramework.SingletonMono<TrackingManager>
 {
-	private List<IAnalytic> Analytics = new List<IAnalytic>();
+	private List<IAnalytic> Analytics = new List<IAnalytic>() { new LogAnalytic() };
 
     public long NumTap { get; set; }
   

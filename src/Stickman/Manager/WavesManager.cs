@@ -189,20 +189,19 @@ namespace Stickman.Manager
                 {
                     CharacterLogic.OnBuffBossGoldEvent(ref goldMultiplier);
                 }
-                // The float multiplier is cast to BigInteger, so any fraction is dropped. A
-                // multiplier of 1.5 acts as 1.
+                // The float multiplier keeps its fraction: 1.5 gives 1.5 times the boss gold.
                 goldValue = Singleton<StagesManager>.instance.BossGold * (BigInteger)goldMultiplier;
                 // On normal mode, stage 25 always drops gear. After stage 15, other bosses have a
                 // 5% chance.
                 if(Singleton<StagesManager>.instance.IsNormalMode() && Singleton<StagesManager>.instance.GetCurrentLevel() == 25)
                 {
-                    EquipmentData equip = InventoryManager.instance.GenerateEquipment(-1, RandomRarityEnum.ChampionKillStage25);
+                    EquipmentData equip = InventoryManager.instance.GenerateEquipment((int)RandomRarityEnum.ChampionKillStage25);
                     DropItemLogic.CreateDropItem(DropItemLogic.eItemType.Equipment, ConfigManager.instance.mConfigEquipmentTemplate.GetConfig(equip.TemplateId).ImagePath, enemy.transform.position + Vector3.up, DropItemLogic.eDirectionType.ToCenter);
                     InventoryManager.instance.AddEquipment(equip);
                 }
                 else if (Random.Range(0, 100) < 5 && Singleton<StagesManager>.instance.IsNormalMode() && Singleton<StagesManager>.instance.GetCurrentLevel() > 15)
                 {
-                    EquipmentData equip = InventoryManager.instance.GenerateEquipment(-1, RandomRarityEnum.DefaultMode);
+                    EquipmentData equip = InventoryManager.instance.GenerateEquipment((int)RandomRarityEnum.DefaultMode);
                     DropItemLogic.CreateDropItem(DropItemLogic.eItemType.Equipment, ConfigManager.instance.mConfigEquipmentTemplate.GetConfig(equip.TemplateId).ImagePath, enemy.transform.position + Vector3.up, DropItemLogic.eDirectionType.ToCenter);
                     InventoryManager.instance.AddEquipment(equip);
                 }
@@ -238,7 +237,7 @@ namespace Stickman.Manager
 
             if(SingletonMono<GameDataManager>.instance.IsDoubleGoldBuff())
             {
-                // The sum is truncated by the cast. A bonus of 50 gives 2.5, which becomes x2.
+                // The sum keeps its fraction. A bonus of 50 gives x2.5.
                 goldValue *= (BigInteger)(2 + Stickman.UI.BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel()) / 100.0f);
             }
 

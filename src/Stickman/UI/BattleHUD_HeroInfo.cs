@@ -60,7 +60,7 @@ namespace Stickman.UI
                 mHeroLogic.EventOnUnlocked	    += UpdateLockStatus;
                 mHeroLogic.EventOnDead          += UpdateDeadStatus;
                 mHeroLogic.EventOnEvol          += UpdateAvatar;
-                mHeroLogic.EventOnLeaderChanged += UpdateLockStatus;
+                mHeroLogic.EventOnLeaderChanged += UpdateLeaderStatus;
                 mHeroLogic.EventOnPlaySkill     += UpdateSkill;
 
                 GameDataManager.instance.EventOnDelayGoldUpdated += UpdateUpgradeButton;

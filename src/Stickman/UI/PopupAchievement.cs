@@ -1,5 +1,5 @@
 using AFramework;
-using AFramework.CustomDelegate;
+using static AFramework.CustomDelegate;
 using Stickman.Config;
 using Stickman.Manager;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 using AFramework;
-using AFramework.CustomDelegate;
+using static AFramework.CustomDelegate;
 using Stickman.Ads;
 using Stickman.Manager;
 using Stickman.Game;

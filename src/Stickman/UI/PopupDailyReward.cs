@@ -173,8 +173,8 @@ namespace Stickman.UI
 
 				if (i < currentCountDay)
 				{
-					item.GetComponent<Image>().material = Singleton<UIGlobalInfo>.instance.GreyMaterial;
-					item.RewardImage.material = Singleton<UIGlobalInfo>.instance.GreyMaterial;
+					item.GetComponent<Image>().material = SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
+					item.RewardImage.material = SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
 
 					item.CheckIconImage.gameObject.SetActive(true);
                     item.CooldownText.gameObject.SetActive(false);
@@ -213,7 +213,7 @@ namespace Stickman.UI
             else
             {
                 VideoButton.interactable = false;
-                VideoButton.image.material = Singleton<UIGlobalInfo>.instance.GreyMaterial;
+                VideoButton.image.material = SingletonMono<UIGlobalInfo>.instance.GreyMaterial;
             }
 		}
 

@@ -45,7 +45,7 @@ namespace Stickman.UI
             EquipButton.onClick.AddListener(() =>
             {
                 HeroLogic heroLogic = Singleton<HeroesManager>.instance.GetCreatedHero(mItem.CharacterRequirement[0]);
-                if (heroLogic.CharacterStat.IsEquiped(mItem.ItemId))
+                if (((HeroStat)heroLogic.CharacterStat).IsEquiped(mItem.ItemId))
                 {
                     heroLogic.UnEquipItem(mItem.ItemId);
                 }
@@ -76,8 +76,8 @@ namespace Stickman.UI
             EquipmentDesctiption.text = des;
 
             HeroLogic heroLogic = Singleton<HeroesManager>.instance.GetCreatedHero(mItem.CharacterRequirement[0]);
-            bool isEquiped = heroLogic.CharacterStat.IsEquiped(mItem.ItemId);
-            bool canEquipMore = heroLogic.CharacterStat.CanEquipMore();
+            bool isEquiped = ((HeroStat)heroLogic.CharacterStat).IsEquiped(mItem.ItemId);
+            bool canEquipMore = ((HeroStat)heroLogic.CharacterStat).CanEquipMore();
 
             EquipButton.gameObject.SetActive(isEquiped || canEquipMore);
             NoSlotButton.SetActive(!EquipButton.gameObject.activeSelf);

@@ -33,7 +33,7 @@ namespace Stickman.UI
             }
             else
             {
-                bool isEnough = heroLogic.CharacterStat.EvolutionPieceCollected >= heroLogic.EvolveCost;
+                bool isEnough = ((HeroStat)heroLogic.CharacterStat).EvolutionPieceCollected >= heroLogic.EvolveCost;
 
                 EvolveButton.gameObject.SetActive(true);
                 EvolveButton.interactable = isEnough;
@@ -54,7 +54,7 @@ namespace Stickman.UI
                 {
                     EvolveText.gameObject.SetActive(false);
                     EvolButtonPieceRequire.gameObject.SetActive(true);
-                    EvolButtonPieceRequire.text = string.Format("{0}/{1}", heroLogic.CharacterStat.EvolutionPieceCollected, heroLogic.EvolveCost);
+                    EvolButtonPieceRequire.text = string.Format("{0}/{1}", ((HeroStat)heroLogic.CharacterStat).EvolutionPieceCollected, heroLogic.EvolveCost);
                 }
             }
         }

@@ -33,8 +33,8 @@ namespace Stickman.UI
             int currentLevel = StagesManager.instance.GetCurrentLevel();
             int currentChapter = ConfigManager.instance.mConfigChapterReward.GetConfigByStage(currentLevel).Chapter;
             // Notes show a page of ChapterNotes.Length chapters; with 5 notes, chapter 7 gives
-            // 7/5*5+1 = 6, so chapters 6 to 10.
-            int firstNoted = currentChapter / ChapterNotes.Length * ChapterNotes.Length + 1;
+            // (7-1)/5*5+1 = 6, so chapters 6 to 10, and chapter 5 gives chapters 1 to 5.
+            int firstNoted = (currentChapter - 1) / ChapterNotes.Length * ChapterNotes.Length + 1;
 
             for(int i = 0; i < ChapterNotes.Length; ++i)
             {

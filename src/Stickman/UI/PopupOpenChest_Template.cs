@@ -70,7 +70,7 @@ namespace Stickman.UI
             Color rarityColor = GameDefaultConfig.EquipmentRarityColor[0];
             switch (rewardRarity)
             {
-                case PopupAllShop_GachaTab.GachaRarity.Common:
+                case PopupAllShop_GachaTab.GachaRarity.Normal:
                     break;
                 case PopupAllShop_GachaTab.GachaRarity.Rare:
                     rarityColor = GameDefaultConfig.EquipmentRarityColor[1];

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using AFramework.CustomDelegate;
+using static AFramework.CustomDelegate;
 using AFramework;
 using Stickman.Manager;
 using Stickman.Ads;

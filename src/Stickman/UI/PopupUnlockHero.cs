@@ -43,7 +43,7 @@ namespace Stickman.UI
 			else
 			{
 				var evolveCost = mHero.EvolveCost;
-				var pieceCollected = mHero.CharacterStat.EvolutionPieceCollected;
+				var pieceCollected = ((HeroStat)mHero.CharacterStat).EvolutionPieceCollected;
 				// Remaining pieces are EvolveCost minus collected; for example cost 10 with 4
 				// collected shows 6.
 				UnlockText.ChangeText("TXT_COLLECT_HERO", evolveCost - pieceCollected);

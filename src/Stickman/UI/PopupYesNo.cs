@@ -34,7 +34,7 @@ namespace Stickman.UI
             }
 		}
 
-		public void Init(string text, System.Action<bool> callback)
+		public void Init(string text, System.Action<bool> callback = null)
 		{
 			ContentText.text = text;
 			mCallback = callback;

@@ -58,7 +58,7 @@ namespace Stickman.UI
 
         public static Sprite GetElementSprite(eCharacterElement element)
         {
-            if (element == eCharacterElement.Neutral)
+            if (element == eCharacterElement.ECE_NONE)
             {
                 return null;
             }

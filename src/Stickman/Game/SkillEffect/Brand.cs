@@ -33,8 +33,7 @@ namespace Stickman.Game.SkillEffect
 
         void MultiDamage(ref Damage _dmg)
         {
-            // Integer math: 150 turns 1000 damage into 1500. Any fraction in the stat is dropped
-            // by the cast.
+            // Damage is a percent: 150 turns 1000 damage into 1500.
             _dmg.DamageValue = _dmg.DamageValue * (BigInteger)mStats.Damage / 100;
         }
 

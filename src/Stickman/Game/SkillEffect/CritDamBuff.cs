@@ -38,7 +38,7 @@ namespace Stickman.Game.SkillEffect
         void BuffCrit(ref float _rate)
         {
             // Damage is used as a percentage: 50 adds 0.5.
-            _rate += mStats.Damage / 100;
+            _rate += mStats.Damage / 100f;
         }
 
         public void Remove()

@@ -37,7 +37,7 @@ namespace Stickman.Game.SkillEffect
         void BuffCrit(ref float _rate)
         {
             // Damage is used as a percentage: 20 adds 0.2 to every character's crit rate.
-            _rate += mStats.Damage / 100;
+            _rate += mStats.Damage / 100f;
         }
 
         public void Remove()

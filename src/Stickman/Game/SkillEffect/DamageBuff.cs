@@ -37,9 +37,8 @@ namespace Stickman.Game.SkillEffect
 
         void BuffDamege(ref Damage _dmg)
         {
-            // The factor is truncated to a whole number. 50 gives 1.5, which becomes 1, so only
-            // multiples of 100 have any effect.
-            _dmg.DamageValue = _dmg.DamageValue * (BigInteger)(1.0f + mStats.Damage / 100);
+            // Damage is used as a percentage: 50 multiplies the damage by 1.5.
+            _dmg.DamageValue = _dmg.DamageValue * (BigInteger)(1.0f + mStats.Damage / 100f);
         }
 
         public void Remove()

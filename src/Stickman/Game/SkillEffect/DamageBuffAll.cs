@@ -38,7 +38,7 @@ namespace Stickman.Game.SkillEffect
         void BuffDamege(ref Damage _dmg)
         {
             // Damage is used as a percentage: 30 adds 0.3 to DamagePercent.
-            _dmg.DamagePercent += mStats.Damage / 100;
+            _dmg.DamagePercent += mStats.Damage / 100f;
         }
 
         public void Remove()
