@@ -19,7 +19,8 @@ namespace UnityEngine
 
 		static void Write(string kind, object message)
 		{
-			if (!sLogger.logEnabled) return;
+			// GAME_LOG=on keeps the lines coming after the game turns its logger off, as a development console would.
+			if (!sLogger.logEnabled && Environment.GetEnvironmentVariable("GAME_LOG") != "on") return;
 			EngineLoop.Log.WriteLine("log: " + kind + (message == null ? "Null" : message.ToString()));
 		}
 
