@@ -375,7 +375,7 @@ namespace AFramework
                     mFairyGroup.gameObject.SetActive(true);
                     // fairy_pos must hold two values here.
                     mFairyGroup.transform.localPosition = UIManager.instance.ViewportToUICanvasPos(new Vector2(step.fairy_pos[0], step.fairy_pos[1]));
-                    mTutorialText.text = step.text;
+                    mTutorialText.text = LocalizationManager.instance.GetLocalizedValue(step.text);
                 }
                 else
                 {

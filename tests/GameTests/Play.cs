@@ -33,6 +33,14 @@ namespace GameTests
                         t.GetField("sInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
                     }
                 }
+                // So are static events (the buffs for all heroes): handlers of the last boot's objects must not stay hooked.
+                foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters && !field.IsInitOnly && !field.IsLiteral)
+                    {
+                        field.SetValue(null, null);
+                    }
+                }
             }
             Host.Scenes.Boot();
             Wait(seconds);

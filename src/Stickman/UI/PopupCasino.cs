@@ -365,9 +365,7 @@ namespace Stickman.UI
                 do
                 {
                     second = (nextTime - TimeServer.instance.CurrentDateTime).TotalSeconds;
-                    // Hours are passed as an unfloored double; the formatting of the fractional
-                    // value is left to LocalizedText.Parse.
-                    FreeCountDown.Parse(second / 3600, Mathf.FloorToInt((float)(second % 3600) / 60), second % 60);
+                    FreeCountDown.Parse(Mathf.FloorToInt((float)(second / 3600)), Mathf.FloorToInt((float)(second % 3600) / 60), second % 60);
                     yield return waitTime;
                 } while (second >= 0 && GameDataManager.instance.HasFreeCasino());
             }

@@ -28,7 +28,14 @@ namespace UnityEngine.UI
 	public class Image : Graphic
 	{
 		public Sprite sprite;
-		public float fillAmount = 1f;
+		float mFillAmount = 1f;
+
+		// As in Unity, the fill is kept within 0..1.
+		public float fillAmount
+		{
+			get { return mFillAmount; }
+			set { mFillAmount = Mathf.Clamp01(value); }
+		}
 	}
 
 	public class Text : Graphic
