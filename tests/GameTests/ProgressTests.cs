@@ -15,12 +15,11 @@ namespace GameTests
     /// <summary>Fairy, map progress, offline gold, gift codes, and save and restore across a restart.</summary>
     public class ProgressTests
     {
-        /// <summary>Boots a new game whose tutorials are done (but the given ones), at the given stage.</summary>
-        static string Start(int stage, params int[] tutorialsLeft)
+        /// <summary>Boots a new game whose tutorials are done, at the given stage.</summary>
+        static string Start(int stage)
         {
             string data = Directory.CreateTempSubdirectory("progress-").FullName;
-            int[] done = new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 10, 13, 14, 15, 16, 17 }.Except(tutorialsLeft).ToArray();
-            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[" + string.Join(",", done) + "]}");
+            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,15,16,17]}");
             Restart(data);
             if (stage > 1)
             {
@@ -88,7 +87,7 @@ namespace GameTests
             bool speed = Play.Show().Contains("% SPD in ");
             Assert.True(goldRain || offer || gems || speed, Play.Show());
         }
-    
+
         [Fact]
         public void MapPageOfChapter5AndChapterRewardsOnce()
         {
@@ -116,7 +115,7 @@ namespace GameTests
             Assert.Equal(41, StagesManager.instance.GetCurrentLevel());
             Assert.Equal(chests + 1, GameDataManager.instance.GetFreeChest(0));
         }
-    
+
         [Fact]
         public void OfflineGoldOfferedOnReturnAfterFiveMinutes()
         {
@@ -147,7 +146,22 @@ namespace GameTests
             Assert.False(IsOpen("PopupEnhanceRewardAds"));
             Assert.True(GameDataManager.instance.GetCurrentGold() >= gold + offered / 2);
         }
-    
+
+        [Fact]
+        public void OfflineGoldGrowsWithMinutesAndTheChapterBonus()
+        {
+            Start(1);
+            // Enemy gold x minutes x leader damage x 6 / enemy HP, plus 1.
+            BigInteger tenMinutes = Stickman.OfflineGold.GetOfflineGoldNumber(10) - 1;
+            BigInteger expected = StagesManager.instance.EnemyGold * 10 * HeroesManager.instance.GetLeaderHero().GetNormalDamage().GetValue() * 6 / StagesManager.instance.EnemyHp;
+            Assert.True(expected > 0);
+            Assert.Equal(1f, (tenMinutes / expected).ToFloat(), 4);
+            Assert.Equal(2f, ((Stickman.OfflineGold.GetOfflineGoldNumber(20) - 1) / tenMinutes).ToFloat(), 4);
+            // The chapter 6 reward adds half again.
+            GameDataManager.instance.EarnReward(GameRewardType.OfflineGoldBuff, 50);
+            Assert.Equal(1.5f, ((Stickman.OfflineGold.GetOfflineGoldNumber(10) - 1) / tenMinutes).ToFloat(), 4);
+        }
+
         [Fact]
         public void GiftCodeRedeemedOnceAndUnknownCodeRefused()
         {
@@ -173,7 +187,7 @@ namespace GameTests
             Assert.Equal("This gift code has already been used.", Play.Text("PopupOk/ContentText"));
             Assert.Equal(diamonds, GameDataManager.instance.GetCurrentDiamond());
         }
-    
+
         [Fact]
         public void ProgressRestoredAfterARestart()
         {

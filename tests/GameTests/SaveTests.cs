@@ -58,7 +58,7 @@ namespace GameTests
             Assert.True(GameDataManager.instance.GetCurrentGold() == gold);
             Assert.Equal(7, GameDataManager.instance.GetModeData(0)[-1].Level);
             Assert.True(GameDataManager.instance.IsGiftClaimed("SOMECODE"));
-            Assert.NotNull(GameDataManager.instance.BundleGetData(PopupAllShop_PackageTab.FingerPack));
+            Assert.True(((GameData)GameDataManager.instance.GetData()).BundleData.ContainsKey(PopupAllShop_PackageTab.FingerPack));
             Assert.Equal(heroes, ((HeroesManager.HeroData)HeroesManager.instance.GetData()).HeroDataList.Count);
             Assert.True(SettingManager.instance.IsBossIntroPlayed(3));
         }
