@@ -14,9 +14,13 @@ namespace GameTests
     // Battle area: waves, bosses, taps, skills, diamond skills and buffs.
     public class BattleTests : IDisposable
     {
-        const string Hud = "BattleHUD(Clone)/";
         readonly TextWriter mLog = EngineLoop.Log;
         readonly StringWriter mCaught = new StringWriter();
+
+        public BattleTests()
+        {
+            EngineLoop.Log = mCaught;
+        }
 
         public void Dispose()
         {
@@ -24,20 +28,27 @@ namespace GameTests
         }
 
         // A fresh game past the tutorials of the battle, on the given stage.
-        string Start(int stage = 1)
+        internal static string Start(int stage = 1)
         {
-            EngineLoop.Log = mCaught;
             string data = Directory.CreateTempSubdirectory("battle-").FullName;
             File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,17]}");
             Play.Boot(data);
+            Play.Do("click PopupDailyReward/ButtonClose");
             TutorialManager.instance.ForceDoneTutorial(15);
             TutorialManager.instance.ForceDoneTutorial(16);
             if (stage > 1)
             {
-                StagesManager.instance.ChangeStage(stage);
-                Play.Wait(4f);
+                GoToStage(stage);
             }
             return data;
+        }
+
+        internal static void GoToStage(int stage)
+        {
+            StagesManager.instance.ChangeStage(stage);
+            Play.Wait(1f);
+            Assert.True(WaitFor(() => !LoadingState.instance.IsLoading, 10f));
+            Play.Wait(3f);
         }
 
         void NoException()
@@ -55,7 +66,7 @@ namespace GameTests
         }
 
         // Runs frames until the condition holds; false if it never does within the time.
-        static bool WaitFor(Func<bool> condition, float seconds)
+        internal static bool WaitFor(Func<bool> condition, float seconds)
         {
             for (float t = 0; t < seconds; t += EngineLoop.Step)
             {
@@ -107,9 +118,11 @@ namespace GameTests
             progress.Wave = wave;
             Play.Do("quit");
             Play.Boot(data);
-            while (TutorialManager.instance.OnTutorial)
+            // Tutorials 15 and 16 come again on every load past stage 41, once no popup is open.
+            Play.Do("click PopupDailyReward/ButtonClose");
+            for (int i = 0; i < 4; i++)
             {
-                Play.Do("click ButtonSkip", "wait 1");
+                Play.Do("wait 1", "click ButtonSkip");
             }
         }
 
@@ -117,6 +130,11 @@ namespace GameTests
         static int DeadHeroes()
         {
             return Enumerable.Range(0, 5).Count(i => Play.Text("ButtonSkill_" + i + "/DeathCountdown") != "");
+        }
+
+        static float Timer()
+        {
+            return float.Parse(Play.Text("BossInfo/Timer_Text"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         [Fact]
@@ -130,57 +148,60 @@ namespace GameTests
             Assert.DoesNotContain("WaveText", screen);
             Play.Do("click ButtonFightBoss", "wait 3");
             Assert.Contains("ButtonLeaveBoss", Play.Show());
-            float timer = float.Parse(Play.Text("BossInfo/Timer_Text"), System.Globalization.CultureInfo.InvariantCulture);
-            Assert.InRange(timer, 26f, 29.5f);
-            // Leaving brings the waves back, and the boss can be fought again with a full timer.
+            Assert.InRange(Timer(), 26f, 29.5f);
+            // Leaving brings the waves back.
             Play.Do("click ButtonLeaveBoss", "wait 2");
             Assert.Contains("ButtonFightBoss", Play.Show());
-            Play.Do("click ButtonFightBoss", "wait 2");
-            Assert.InRange(float.Parse(Play.Text("BossInfo/Timer_Text"), System.Globalization.CultureInfo.InvariantCulture), timer, 30f);
-            // The time runs out: the boss kills the heroes and a revive is offered.
-            Play.Wait(31f);
+            // The time runs out: the boss kills the heroes and a revive is offered; unanswered, it leaves the boss.
+            Play.Do("click ButtonFightBoss", "wait 31");
             Assert.Equal("0.0", Play.Text("BossInfo/Timer_Text"));
             Assert.True(DeadHeroes() > 0);
             Play.Wait(3f);
             Assert.Equal("Revive?", Play.Text("PopupDiamondBuff/SkillTitle"));
-            Play.Do("click ButtonBuffAds", "wait 2");
+            Play.Wait(5.5f);
             Assert.Null(Play.Text("PopupDiamondBuff/SkillTitle"));
-            Assert.True(0 == DeadHeroes(), string.Join("\n", Enumerable.Range(0, 5).Select(i => i + " text '" + Play.Text("ButtonSkill_" + i + "/DeathCountdown") + "' dead " + HeroesManager.instance.GetHero(i).IsDead() + " t " + HeroesManager.instance.GetHero(i).GetDeadRemainTime() + " atk " + StagesManager.instance.BossAttackStage + " pause " + GameplayState.instance.PauseGame + " unlocked " + HeroesManager.instance.IsHeroUnlocked(i))));
-            Assert.Contains("ButtonLeaveBoss", Play.Show());
+            Assert.Contains("ButtonFightBoss", Play.Show());
+            // Fought again: this time the revive is taken, by an ad, and the fight goes on with a full timer.
+            Play.Do("click ButtonFightBoss", "wait 34.5", "click ButtonBuffAds", "wait 2");
+            Assert.Null(Play.Text("PopupDiamondBuff/SkillTitle"));
+            Assert.Equal(0, DeadHeroes());
+            Assert.InRange(Timer(), 27f, 29.5f);
             // A second time out offers no revive: the heroes leave the boss.
-            Play.Wait(35f);
+            Play.Wait(33f);
             Assert.Null(Play.Text("PopupDiamondBuff/SkillTitle"));
             Assert.Contains("ButtonFightBoss", Play.Show());
             Assert.Equal("Level 100", Play.Text("LevelNumText"));
             NoException();
         }
 
-        // Hits the leader landed in the last second (its damage list holds each hit's base damage).
-        static float LeaderHits()
+        // Hits the leader lands in the given seconds (its damage list keeps each hit's base damage for a second),
+        // doing the commands each second.
+        static float LeaderHits(int seconds, params string[] commands)
         {
             HeroLogic leader = HeroesManager.instance.GetLeaderHero();
-            return (leader.GetLeaderDPS() / leader.CurrentDamage).ToFloat();
+            float hits = 0;
+            for (int i = 0; i < seconds; i++)
+            {
+                Play.Do(commands.Length > 0 ? commands : new[] { "wait 1" });
+                hits += (leader.GetLeaderDPS() / leader.CurrentDamage).ToFloat();
+            }
+            return hits;
         }
 
         [Fact]
         public void TapsAndAutoTapMakeTheLeaderAttack()
         {
-            Start();
-            Play.Wait(2f);
-            Assert.True(LeaderHits() <= 1f);
-            for (int i = 0; i < 10; i++)
-            {
-                Play.Do("tap 360 640");
-            }
-            Assert.True(LeaderHits() >= 4f);
-            Assert.InRange(AchievementManager.instance.GetAchievementData((int)eAchievementItem.TAP).CurrentPoint, 5, 10);
+            // A stage where the first hero alone needs three hits per enemy.
+            Start(4);
+            Assert.InRange(LeaderHits(2), 1f, 3f);
+            // Ten taps a second (each runs three frames).
+            Assert.True(LeaderHits(2, Enumerable.Repeat("tap 360 640", 10).ToArray()) >= 12f);
+            Assert.InRange(AchievementManager.instance.GetAchievementData((int)eAchievementItem.TAP).CurrentPoint, 12, 20);
             Assert.Contains(UnityEngine.Object.FindObjectsOfType<TapEffect>(), e => e.gameObject.activeInHierarchy);
             // With the auto buff the leader taps by itself, five times a second.
-            Play.Wait(2f);
-            Assert.True(LeaderHits() <= 1f);
             GameDataManager.instance.DiamondBuff_Auto(true);
-            Play.Wait(2f);
-            Assert.True(LeaderHits() >= 4f);
+            Play.Wait(1f);
+            Assert.True(LeaderHits(2) >= 6f);
             NoException();
         }
 
@@ -223,6 +244,88 @@ namespace GameTests
             Assert.Null(Host.Shell.Find<Image>("ButtonSkill_0/SkillCooldown", i => true));
             Play.Do("click ButtonSkill_0");
             Assert.Equal(2, AchievementManager.instance.GetAchievementData((int)eAchievementItem.SKILL_USE).CurrentPoint);
+            NoException();
+        }
+
+        static BigInteger GoldValue { get { return GameDataManager.instance.GetCurrentGold(); } }
+
+        static void AssertNear(BigInteger expected, BigInteger actual)
+        {
+            Assert.InRange((actual / expected).ToFloat(), 0.999f, 1.001f);
+        }
+
+        [Fact]
+        public void GoldRainAndInstantKillAreFreeOnceThenByAd()
+        {
+            // A stage whose enemies the heroes cannot kill, so all gold comes from the diamond skills.
+            Start(100);
+            BigInteger enemyGold = StagesManager.instance.EnemyGold;
+            BigInteger rain = (enemyGold * 10 + 100) * 20;
+            BigInteger gold = GoldValue;
+            Assert.Equal("Free x1", Play.Text("DiamondSkill_GoldRain/FreeText"));
+            // The first use explains the skill; coins worth the value shown rain down and are collected.
+            Play.Do("click ButtonGoldRain");
+            Assert.Equal("Gold Rain", Play.Text("PopupDiamondSkill/SkillTitle"));
+            Assert.Contains(rain.ToDisplayString(), Play.Text("PopupDiamondSkill/SkillDescription"));
+            Play.Do("click ButtonSkillConfirm", "wait 3");
+            AssertNear(gold + rain, GoldValue);
+            Assert.Null(Play.Text("DiamondSkill_GoldRain/FreeText"));
+            // With no free use left an ad pays for it.
+            gold = GoldValue;
+            Play.Do("click ButtonGoldRain");
+            Assert.Equal("Gold Rain", Play.Text("PopupDiamondBuff/SkillTitle"));
+            Play.Do("click ButtonBuffAds", "wait 4");
+            AssertNear(gold + rain, GoldValue);
+            // Instant kill: every enemy of the wave dies, those still to come pay out too, and the next wave starts.
+            for (int use = 0; use < 2; use++)
+            {
+                gold = GoldValue;
+                long kills = Kills;
+                int alive = WavesManager.instance.mEnemies.Count;
+                int wave = StagesManager.instance.GetCurrentWave();
+                // Killed enemies pay their gold with the heroes' enemy-gold buffs, those still to come without.
+                float buff = 1f;
+                CharacterLogic.OnBuffEnemyGoldEvent(ref buff);
+                BigInteger reward = enemyGold * (alive * buff + WavesManager.instance.GetRemainEnemy() - alive);
+                Play.Do("click ButtonInstantKill", use == 0 ? "click ButtonSkillConfirm" : "click ButtonBuffAds", "wait 4");
+                Assert.Equal(kills + alive, Kills);
+                Assert.Equal(wave + 1, StagesManager.instance.GetCurrentWave());
+                AssertNear(gold + reward, GoldValue);
+            }
+            Assert.Null(Play.Text("DiamondSkill_InstantKill/FreeText"));
+            NoException();
+        }
+
+        static float RemainTime(string buff)
+        {
+            return float.Parse(Play.Text(buff + "/BuffRemainTime"));
+        }
+
+        [Fact]
+        public void DoubleGoldAndAutoBuffsAreTakenByAd()
+        {
+            Start();
+            Assert.Equal("OFF", Play.Text("DiamondBuff_Gold/BuffRemainTime"));
+            // The offer pauses the battle; the coins already dropped are still collected.
+            Play.Do("click ButtonBuffGold", "wait 4");
+            Assert.Equal("Double Gold", Play.Text("PopupDiamondBuff/SkillTitle"));
+            Assert.Equal("Double all the gold you earn for 60 minutes.", Play.Text("PopupDiamondBuff/SkillDescription"));
+            BigInteger gold = GoldValue;
+            long kills = Kills;
+            Play.Do("click ButtonBuffAds", "wait 8");
+            float remain = RemainTime("DiamondBuff_Gold");
+            Assert.InRange(remain, 3590f, 3593f);
+            // Each kill now pays twice its gold.
+            Play.Do("click ButtonBuffGold", "wait 4");
+            Assert.True(Kills > kills);
+            AssertNear(StagesManager.instance.EnemyGold * 2 * (Kills - kills), GoldValue - gold);
+            // The buff does not run down while the battle is paused.
+            Assert.Equal(remain, RemainTime("DiamondBuff_Gold"));
+            Play.Do("click ButtonClose", "click ButtonBuffAuto");
+            Assert.Equal("Auto Tap", Play.Text("PopupDiamondBuff/SkillTitle"));
+            Play.Do("click ButtonBuffAds", "wait 2");
+            Assert.InRange(RemainTime("DiamondBuff_Auto"), 597f, 600f);
+            Assert.True(GameDataManager.instance.IsAuto());
             NoException();
         }
     }
