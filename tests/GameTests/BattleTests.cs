@@ -12,26 +12,17 @@ using Xunit;
 namespace GameTests
 {
     // Battle area: waves, bosses, taps, skills, diamond skills and buffs.
-    public class BattleTests : IDisposable
+    public class BattleTests
     {
-        readonly TextWriter mLog = EngineLoop.Log;
-        readonly StringWriter mCaught = new StringWriter();
-
         public BattleTests()
         {
-            EngineLoop.Log = mCaught;
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Log = mLog;
+            Play.Log = new StringWriter();
         }
 
         // A fresh game past the tutorials of the battle, on the given stage.
         internal static string Start(int stage = 1)
         {
-            string data = Directory.CreateTempSubdirectory("battle-").FullName;
-            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,17]}");
+            string data = Play.PastTutorials();
             Play.Boot(data);
             Play.Do("click PopupDailyReward/ButtonClose");
             TutorialManager.instance.ForceDoneTutorial(15);
@@ -53,7 +44,7 @@ namespace GameTests
 
         void NoException()
         {
-            Assert.DoesNotContain("exception:", mCaught.ToString());
+            Play.NoException();
         }
 
         static string Gold { get { return Play.Text("CurrencyBar/GoldNumText"); } }

@@ -13,23 +13,18 @@ using Xunit;
 namespace GameTests
 {
     // Hero area: level-up, the hero screen, unlocks, evolution, equipment and their popups.
-    public class HeroTests : IDisposable
+    public class HeroTests
     {
-        readonly TextWriter mLog = EngineLoop.Log;
-        readonly StringWriter mCaught = new StringWriter();
-
-        public void Dispose()
+        public HeroTests()
         {
-            EngineLoop.Log = mLog;
+            Play.Log = new StringWriter();
         }
 
         // A new game with its tutorials done and the given number of videos already watched, on the battle HUD.
         string Start(int adsViewed = 0)
         {
-            string data = Directory.CreateTempSubdirectory("heroes-").FullName;
-            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,9,10,11,12,13,14,15,16,17]}");
+            string data = Play.PastTutorials();
             File.WriteAllText(Path.Combine(data, "adsdata.json"), "{\"TotalAdsViewed\":" + adsViewed + "}");
-            EngineLoop.Log = mCaught;
             Open(data);
             return data;
         }
@@ -49,7 +44,7 @@ namespace GameTests
         // No exception was logged and every popup was closed again.
         void NoErrors()
         {
-            Assert.DoesNotContain("exception:", mCaught.ToString());
+            Play.NoException();
             Assert.Null(PopUpManager.instance.GetCurrentPopup());
         }
 

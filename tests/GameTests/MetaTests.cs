@@ -324,55 +324,47 @@ namespace GameTests
         {
             Fresh();
             Play.Do("click ButtonClose");
-            TextWriter log = EngineLoop.Log;
-            StringWriter captured = new StringWriter();
-            EngineLoop.Log = captured;
-            try
+            Play.Log = new StringWriter();
+            EngineLoop.Log = Play.Log;
+            (string open, string popup, string close)[] cases =
             {
-                (string open, string popup, string close)[] cases =
+                ("ButtonMapProgress", "PopupMapProcess", "ButtonClose"),
+                ("ButtonBuffGold", "PopupDiamondBuff", "ButtonClose"),
+                ("ButtonGoldRain", "PopupDiamondSkill", "ButtonSkillConfirm"),
+                ("ButtonMiniHud", null, null),
+                ("ButtonDaily", "PopupDailyReward", "ButtonClose"),
+                ("ButtonAchievement", "PopupAchievement", "ButtonClose"),
+                ("ButtonSetting", "PopupSetting", null),
+                ("ButtonGiftCode", "PopupGiftCode", "ButtonClose"),
+                (null, "PopupSetting", "ButtonClose"),
+            };
+            foreach (var c in cases)
+            {
+                if (c.open != null)
                 {
-                    ("ButtonMapProgress", "PopupMapProcess", "ButtonClose"),
-                    ("ButtonBuffGold", "PopupDiamondBuff", "ButtonClose"),
-                    ("ButtonGoldRain", "PopupDiamondSkill", "ButtonSkillConfirm"),
-                    ("ButtonMiniHud", null, null),
-                    ("ButtonDaily", "PopupDailyReward", "ButtonClose"),
-                    ("ButtonAchievement", "PopupAchievement", "ButtonClose"),
-                    ("ButtonSetting", "PopupSetting", null),
-                    ("ButtonGiftCode", "PopupGiftCode", "ButtonClose"),
-                    (null, "PopupSetting", "ButtonClose"),
-                };
-                foreach (var c in cases)
-                {
-                    if (c.open != null)
-                    {
-                        Assert.Equal("", Play.Do("click " + c.open, "wait 1"));
-                    }
-                    if (c.popup == null)
-                    {
-                        continue;
-                    }
-                    Assert.True(IsOpen(c.popup), c.popup);
-                    Assert.Equal(c.popup, PopUpManager.instance.GetCurrentPopup().name);
-                    Assert.DoesNotContain("TXT_", Play.Show());
-                    if (c.close != null)
-                    {
-                        Assert.Equal("", Play.Do("click " + c.close, "wait 1"));
-                        Assert.False(IsOpen(c.popup), c.popup);
-                    }
+                    Assert.Equal("", Play.Do("click " + c.open, "wait 1"));
                 }
-                Assert.Null(PopUpManager.instance.GetCurrentPopup());
-                Assert.False(GameplayState.instance.PauseGame);
-                // The cheat popup has no button (the HUD hides it); the game's own opener still works.
-                GameDataManager.instance.OpenCheat();
-                Assert.True(IsOpen("PopUpCheat"));
-                Play.Do("click ButtonClose");
-                Assert.False(IsOpen("PopUpCheat"));
+                if (c.popup == null)
+                {
+                    continue;
+                }
+                Assert.True(IsOpen(c.popup), c.popup);
+                Assert.Equal(c.popup, PopUpManager.instance.GetCurrentPopup().name);
+                Assert.DoesNotContain("TXT_", Play.Show());
+                if (c.close != null)
+                {
+                    Assert.Equal("", Play.Do("click " + c.close, "wait 1"));
+                    Assert.False(IsOpen(c.popup), c.popup);
+                }
             }
-            finally
-            {
-                EngineLoop.Log = log;
-            }
-            Assert.DoesNotContain("exception", captured.ToString());
+            Assert.Null(PopUpManager.instance.GetCurrentPopup());
+            Assert.False(GameplayState.instance.PauseGame);
+            // The cheat popup has no button (the HUD hides it); the game's own opener still works.
+            GameDataManager.instance.OpenCheat();
+            Assert.True(IsOpen("PopUpCheat"));
+            Play.Do("click ButtonClose");
+            Assert.False(IsOpen("PopUpCheat"));
+            Play.NoException();
         }
 
         [Fact]

@@ -17,6 +17,9 @@ namespace GameTests
     {
         static Process sServer;
 
+        /// <summary>What the game logged (log lines and exceptions) since a test class began it afresh.</summary>
+        public static StringWriter Log = new StringWriter();
+
         /// <summary>Boots the game on the given data folder (a new one when null) and runs it to the battle.</summary>
         public static string Boot(string data = null, float seconds = 6f)
         {
@@ -42,6 +45,7 @@ namespace GameTests
                     }
                 }
             }
+            EngineLoop.Log = Log;
             Host.Scenes.Boot();
             Wait(seconds);
             return data;
@@ -50,6 +54,22 @@ namespace GameTests
         static string Here([System.Runtime.CompilerServices.CallerFilePath] string file = null)
         {
             return Path.GetDirectoryName(file);
+        }
+
+        /// <summary>Fails with the first exception the game logged, if any.</summary>
+        public static void NoException()
+        {
+            string log = Log.ToString();
+            int at = log.IndexOf("exception:");
+            Assert.True(at < 0, at < 0 ? null : log.Substring(at, Math.Min(1000, log.Length - at)));
+        }
+
+        /// <summary>A new data folder whose save marks every tutorial done, so that none interrupts a test.</summary>
+        public static string PastTutorials()
+        {
+            string data = Directory.CreateTempSubdirectory("game-test-").FullName;
+            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,15,16,17]}");
+            return data;
         }
 
         public static void Wait(float seconds)

@@ -18,8 +18,7 @@ namespace GameTests
         /// <summary>Boots a new game whose tutorials are done, at the given stage.</summary>
         static string Start(int stage)
         {
-            string data = Directory.CreateTempSubdirectory("progress-").FullName;
-            File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,15,16,17]}");
+            string data = Play.PastTutorials();
             Restart(data);
             if (stage > 1)
             {

@@ -13,14 +13,11 @@ using Xunit;
 namespace GameTests
 {
     // Shop area: chests, daily pieces, diamonds, bundles, boosters, casino and their popups.
-    public class ShopTests : IDisposable
+    public class ShopTests
     {
-        readonly TextWriter mLog = EngineLoop.Log;
-        readonly StringWriter mCaught = new StringWriter();
-
-        public void Dispose()
+        public ShopTests()
         {
-            EngineLoop.Log = mLog;
+            Play.Log = new StringWriter();
         }
 
         static GameDataManager Gm { get { return GameDataManager.instance; } }
@@ -29,7 +26,6 @@ namespace GameTests
         // until the first rewarded video is ready.
         void Boot()
         {
-            EngineLoop.Log = mCaught;
             Play.StartServer();
             Play.Boot();
             Play.Do("click ButtonSkip", "wait 1", "click PopupDailyReward/ButtonClose", "wait 3");
@@ -50,9 +46,7 @@ namespace GameTests
         // No exception was thrown and every popup was closed again.
         void AllClosed()
         {
-            string log = mCaught.ToString();
-            int at = log.IndexOf("exception:");
-            Assert.True(at < 0, at < 0 ? null : log.Substring(at, Math.Min(1000, log.Length - at)));
+            Play.NoException();
             Assert.Null(PopUpManager.instance.GetCurrentPopup());
         }
 
@@ -331,7 +325,6 @@ namespace GameTests
             {
                 // Without server time the bundle waits (CAN_ACTIVE) and is not offered.
                 Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
-                EngineLoop.Log = mCaught;
                 Play.Boot();
                 Play.Do("click ButtonSkip", "wait 1", "click PopupDailyReward/ButtonClose");
                 Gm.BundleSetAvailable(pack);
