@@ -162,6 +162,13 @@ namespace GameTests
             Assert.Null(Play.Text("PopupDiamondBuff/SkillTitle"));
             Assert.Contains("ButtonFightBoss", Play.Show());
             Assert.Equal("Level 100", Play.Text("LevelNumText"));
+            // Fought once more, the boss's timer runs down and the heroes fight: the dead ones' countdowns run.
+            Play.Do("click ButtonFightBoss", "wait 4");
+            Assert.InRange(Timer(), 24f, 28f);
+            Assert.True(DeadHeroes() > 0);
+            string countdown = Play.Text("ButtonSkill_1/DeathCountdown");
+            Play.Wait(2f);
+            Assert.NotEqual(countdown, Play.Text("ButtonSkill_1/DeathCountdown"));
             NoException();
         }
 

@@ -220,7 +220,7 @@ namespace Stickman.Game
         IEnumerator CRLeaveBossStage()
         {
             yield return new WaitForSeconds(3);
-            StagesManager.instance.OnLeaveBossButton();
+            OnCancelPopupRevive();
         }
 
         public override void OnDead(bool onInitStep = false)
