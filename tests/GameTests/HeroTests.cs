@@ -195,7 +195,7 @@ namespace GameTests
         [Fact]
         public void EvolutionSpendsPiecesAndDoublesTheStats()
         {
-            Start();
+            string data = Start();
             Hero(0).GainRelic(4);
             Play.Do("click ButtonHeroInfo");
             Assert.Equal("4/10", Play.Text("Left/ButtonEvolve/PieceRequire"));
@@ -215,6 +215,11 @@ namespace GameTests
             Assert.Null(Play.Text("PopupEvolution/Title"));
             Assert.False(Shown("Left/ButtonEvolve"));
             Play.Do("click PopupHeroInfo/ButtonClose");
+            // The leader's passive bonus counts once, as for the same hero loaded evolved after a restart.
+            BigInteger buffed = Hero(0).GetNormalDamage().GetValue();
+            Assert.True(buffed > Hero(0).CurrentDamage);
+            Restart(data);
+            Assert.Equal(Hero(0).GetNormalDamage().GetValue(), buffed);
             NoErrors();
         }
 

@@ -208,6 +208,9 @@ namespace Stickman.Game
         protected void InitEvolutionLevel() {
             if (mCharacterInfo.EvolutionLevelInfos != null && mCharacterInfo.EvolutionLevelInfos.Count > 0) {
                 // passiveSkills
+                if (mPassiveSkills != null) {
+                    foreach (PassiveSkill skill in mPassiveSkills) skill.DeActiveSkill();
+                }
                 mPassiveSkills = null;
                 if (mCharacterInfo.EvolutionLevelInfos[0].PassiveSkills != null) {
                     // Passive skills always come from the first evolution entry; only the first
