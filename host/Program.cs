@@ -83,6 +83,8 @@ namespace Host
                     Show(output);
                     break;
                 case "quit":
+                    // A device closing the app sends it to the background first.
+                    Execute("focus off", output);
                     EngineLoop.SendToAll("OnApplicationQuit");
                     return false;
                 default:

@@ -119,9 +119,23 @@ namespace GameTests
         public void OfflineGoldOfferedOnReturnAfterFiveMinutes()
         {
             Play.StartServer();
-            Start(1);
+            string data = Start(1);
             Assert.True(TimeServer.instance.IsServerTime);
             Play.Do("wait 3", "click ButtonClaimDaily", "click PopupDailyReward/ButtonClose", "wait 1");
+            // Closed as a phone closes it (a plain quit), the game offers the gold on the next start.
+            Play.Do("quit");
+            AdvanceServerClock(900);
+            try
+            {
+                Restart(data);
+                Play.Wait(35f);
+            }
+            finally
+            {
+                AdvanceServerClock(-900);
+            }
+            Assert.Equal("Welcome Back!", Play.Text("PopupEnhanceRewardAds/PopupTitle"));
+            Play.Do("click ButtonRewardSkip", "wait 4");
             // A short absence gives nothing.
             Play.Do("focus off", "focus on", "wait 35");
             Assert.False(IsOpen("PopupEnhanceRewardAds"));
