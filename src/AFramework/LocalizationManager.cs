@@ -59,11 +59,12 @@ namespace AFramework
         }
 
         /// <summary>
-        /// A missing key returns the key itself, so untranslated text shows its key.
+        /// A missing key, or no language loaded, returns the key itself, so untranslated text
+        /// shows its key.
         /// </summary>
         public string GetLocalizedValue(string key)
         {
-            if (localizedText.TextDict.ContainsKey(key))
+            if (localizedText != null && localizedText.TextDict.ContainsKey(key))
             {
                 return localizedText.TextDict[key];
             }

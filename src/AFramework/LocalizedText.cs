@@ -29,7 +29,8 @@ namespace AFramework
         void Init()
         {
             m_text = GetComponent<Text>();
-            m_key = DefaultKey;
+            // A key set through ChangeText before Awake is kept.
+            m_key = m_key ?? DefaultKey;
             m_args = DefaultArgs;
         }
 

@@ -163,6 +163,7 @@ namespace AFramework
         private float mScaleTimeSave = 1;
 
         private Tutorial mCurrentTutorial;
+        private IEnumerator mTutorialRoutine;
         private Action OnDoneTutorial;
         #endregion
 
@@ -223,7 +224,7 @@ namespace AFramework
             {
                 this.mCurrentTutorial = this.mWaitingTutorialQueue.Dequeue();
                 if (this.mCurrentTutorial != null)
-                    StartCoroutine(CRStartTutorial(mTutorialConfigs.GetConfig(this.mCurrentTutorial.ID), this.mCurrentTutorial.OnStartTutorialCallback, this.mCurrentTutorial.OnDoneTutorialCallback, this.mCurrentTutorial.OnTouchTutorialCallback));
+                    StartCoroutine(mTutorialRoutine = CRStartTutorial(mTutorialConfigs.GetConfig(this.mCurrentTutorial.ID), this.mCurrentTutorial.OnStartTutorialCallback, this.mCurrentTutorial.OnDoneTutorialCallback, this.mCurrentTutorial.OnTouchTutorialCallback));
             }
 
             if (!mOnTutorial)
@@ -391,8 +392,8 @@ namespace AFramework
                 startTime = Time.realtimeSinceStartup;
                 while (!mCanContinue)
                 {
-                    // SkipTutorial clears mCurrentTutorial. Stopping here keeps the remaining
-                    // steps from running.
+                    // SkipTutorial stops this coroutine at once; a cleared mCurrentTutorial also
+                    // keeps the remaining steps from running.
                     if (mCurrentTutorial == null)
                         yield break;
                     // Followed every frame in case the target moves.
@@ -622,8 +623,8 @@ namespace AFramework
         }
 
         /// <summary>
-        /// The done callback runs after the quit. The coroutine sees mCurrentTutorial as null on
-        /// its next frame and stops.
+        /// The done callback runs after the quit. The tutorial's coroutine is stopped first, so none
+        /// of its waits or steps runs on alongside the next tutorial.
         /// </summary>
         private void SkipTutorial()
         {
@@ -634,6 +635,7 @@ namespace AFramework
 
             Save.CompleteTutorialIDs.Add(mCurrentTutorial.ID);
 
+            StopCoroutine(mTutorialRoutine);
             QuitTutorial(mCurrentTutorial.ID);
 
             if (OnDoneTutorial != null)

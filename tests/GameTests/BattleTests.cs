@@ -5,6 +5,7 @@ using AFramework;
 using Stickman;
 using Stickman.Game;
 using Stickman.Manager;
+using Stickman.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -169,6 +170,14 @@ namespace GameTests
             string countdown = Play.Text("ButtonSkill_1/DeathCountdown");
             Play.Wait(2f);
             Assert.NotEqual(countdown, Play.Text("ButtonSkill_1/DeathCountdown"));
+            // Late in the fight the warning pulses, and goes on pulsing after the game was paused.
+            Play.Wait(20f);
+            Time.timeScale = 0f;
+            Play.Wait(0.5f);
+            Time.timeScale = 1f;
+            float alpha = UIBossWarning.instance.Left.color.a;
+            Play.Wait(0.2f);
+            Assert.NotEqual(alpha, UIBossWarning.instance.Left.color.a);
             NoException();
         }
 

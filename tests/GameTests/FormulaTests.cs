@@ -1,5 +1,6 @@
 using System;
 using AFramework;
+using Stickman.Config;
 using Stickman.Game;
 using Stickman.Manager;
 using Xunit;
@@ -35,6 +36,10 @@ namespace GameTests
             Assert.Equal(5, stages.EnemyNum);
             Near(hp * 10, stages.BossHp);
             Near(hp / 2 * 30, stages.BossGold);
+            // The enemy count may use the enemy reward.
+            ConfigManager.instance.mConfigLevelNormalMode.GetConfig(-1).WAVE_EN = "EN_REWARD / EN_REWARD + 5";
+            BattleTests.GoToStage(51);
+            Assert.Equal(6, stages.EnemyNum);
         }
 
         [Fact]
@@ -49,6 +54,8 @@ namespace GameTests
             Near(15 * 31 * Math.Pow(1.04, 30), stat.NextLevelDamage);
             Near(250 * 31 * Math.Pow(1.03, 30), stat.NextLevelHp);
             Near(25 * 16 * Math.Pow(1.08, 30) / 1.2, stat.DamageUpgradePrice);
+            // A hero still at level 1 is priced by the same rule.
+            Near(25 * 1.08, ((HeroStat)HeroesManager.instance.GetHero(0).CharacterStat).DamageUpgradePrice);
             // A level up moves every stat one level on.
             GameDataManager.instance.AddGold(1000000);
             Play.Do("wait 0.1", "click ButtonUpgrade_4");

@@ -328,6 +328,10 @@ namespace GameTests
             Hero(0).Evolve();
             Assert.Equal(1, Stat(0).EvolutionLevel);
             Assert.Equal(90, Stat(0).EvolutionPieceCollected);
+            // Hero 5 has no evolution to take: its cost is the -1 sentinel.
+            HeroesManager.instance.BuyHero(5);
+            Hero(5).Evolve();
+            Assert.Equal(0, Stat(5).EvolutionLevel);
 
             // The evolved hero has no evolve button, and its skill may now go past level 5.
             Stat(0).SkillLevel[0] = 5;

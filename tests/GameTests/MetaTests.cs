@@ -35,6 +35,13 @@ namespace GameTests
             return Host.Shell.Find<Button>(path, b => true);
         }
 
+        /// <summary>Taps the screen on the given button.</summary>
+        static void TapOn(string button)
+        {
+            Vector3 at = ButtonOf(button).transform.position - UIManager.instance.transform.position;
+            Play.Do("tap " + (at.x + 360) + " " + (at.y + 640));
+        }
+
         static bool Badge(string button, string badge = "Notice")
         {
             return ButtonOf(button).transform.Find(badge).gameObject.activeInHierarchy;
@@ -67,7 +74,12 @@ namespace GameTests
             Assert.True(IsOpen("PopupDailyReward"));
             Assert.False(ButtonOf("ButtonClaimDaily").interactable);
             Play.Do("quit");
-            Play.Boot(data);
+            // A start under another region setting reads the claim time as it was saved.
+            Play.InCulture("th-TH", () =>
+            {
+                Play.Boot(data);
+                Assert.InRange(DailyRewardManager.instance.GetRemainTime(), 1, 86400);
+            });
             Assert.False(IsOpen("PopupDailyReward"));
 
             // A day later, claimed with a video for twice the reward.
@@ -78,6 +90,9 @@ namespace GameTests
             int diamonds = Diamonds;
             // The first video is there 10 s after the start.
             Play.Do("wait 5", "click ButtonClaimDailyVideo");
+            // Paid once the video has played to its end, not before.
+            Assert.Equal(diamonds, Diamonds);
+            Play.Do("wait 2");
             Assert.Equal(diamonds + 20, Diamonds);
             Assert.Equal(2, DailyRewardManager.instance.GetClaimedDay());
             Assert.False(ButtonOf("ButtonClaimDaily").interactable);
@@ -229,6 +244,18 @@ namespace GameTests
             Play.Boot(data);
             Assert.Null(Play.Text("TutorialText"));
             Assert.True(TutorialManager.instance.IsCompleteTutorial(0));
+
+            // Skipped while a pressed step waits, a tutorial stops at once and the next one queued runs alone.
+            Play.Do("click ButtonClose");
+            int done = 0;
+            TutorialManager.instance.TriggerTutorial(14, null, () => done++);
+            TutorialManager.instance.TriggerTutorial(17);
+            Play.Wait(1f);
+            TapOn("ButtonInstantKill");
+            Play.Do("click ButtonSkip", "wait 2");
+            Assert.Equal(1, done);
+            Assert.True(TutorialManager.instance.IsOnTutorial(17));
+            Assert.Equal("Chapter complete! Check your map progress for rewards.", Play.Text("TutorialText"));
         }
 
         [Fact]
@@ -244,10 +271,11 @@ namespace GameTests
             // A tap away from the marked button does nothing; one on it presses the button.
             Play.Do("tap 40 40", "wait 1");
             Assert.True(TutorialManager.instance.IsOnTutorial(17));
-            Vector3 at = ButtonOf("ButtonMapProgress").transform.position - UIManager.instance.transform.position;
-            Play.Do("tap " + (at.x + 360) + " " + (at.y + 640), "wait 1");
+            TapOn("ButtonMapProgress");
+            Play.Wait(1f);
             Assert.False(TutorialManager.instance.OnTutorial);
             Assert.True(IsOpen("PopupMapProcess"));
+            Assert.Equal("50 Diamonds", Play.Text("ChapterNote_0/RewardText"));
             Assert.Equal(1, done);
         }
 
@@ -264,6 +292,13 @@ namespace GameTests
             Assert.True(Badge("ButtonHeroInfo"));
             Play.Do("click ButtonHeroInfo");
             Assert.True(Badge("ButtonLevelUp"));
+            // Another hero's screen shows that hero's notices, and the first hero's badge in the list.
+            StagesManager.instance.ChangeStage(5);
+            Play.Do("wait 2", "click HeroButton_1");
+            Assert.False(Badge("ButtonLevelUp"));
+            Assert.True(Badge("HeroButton_0", "NoticeImage"));
+            Assert.False(Badge("HeroButton_1", "NoticeImage"));
+            Play.Do("click HeroButton_0");
             Play.Do("click ButtonLevelUp");
             Assert.Equal(2, stat.Level);
             Assert.True(GameDataManager.instance.GetCurrentGold() < stat.DamageUpgradePrice);
@@ -317,6 +352,10 @@ namespace GameTests
             Assert.Equal("Double all the gold you earn for 60 minutes.", Play.Text("SkillDescription"));
             Play.Do("click ButtonClose", "click ButtonBuffAuto");
             Assert.Equal("Your leader taps automatically for 10 minutes.", Play.Text("SkillDescription"));
+            // A language with no text asset shows the keys.
+            LocalizationManager.instance.LoadDefaultText("XX");
+            Assert.Equal("TXT_LEVEL_NUM", Play.Text("LevelNumText"));
+            LocalizationManager.instance.LoadDefaultText("EN");
         }
 
         [Fact]

@@ -2,6 +2,7 @@
 // and drives it with the host's typed commands.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -70,6 +71,21 @@ namespace GameTests
             string data = Directory.CreateTempSubdirectory("game-test-").FullName;
             File.WriteAllText(Path.Combine(data, "tutorial_save.json"), "{\"SaveVersion\":2,\"CompleteTutorialIDs\":[0,1,2,3,4,5,6,7,8,10,13,14,15,16,17]}");
             return data;
+        }
+
+        /// <summary>Runs the given steps with the device set to another region (culture), then sets it back.</summary>
+        public static void InCulture(string name, Action steps)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(name);
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         public static void Wait(float seconds)

@@ -24,13 +24,14 @@ namespace GameTests
 
         // Boots with the game server (server time), past the first tutorial and the daily reward popup,
         // until the first rewarded video is ready.
-        void Boot()
+        string Boot()
         {
             Play.StartServer();
-            Play.Boot();
+            string data = Play.Boot();
             Play.Do("click ButtonSkip", "wait 1", "click PopupDailyReward/ButtonClose", "wait 3");
             Assert.True(TimeServer.instance.IsServerTime);
             Assert.True(AdsManager.instance.IsVideoAvaiable());
+            return data;
         }
 
         // Opens the HUD's mini menu unless it is open, then presses one of its buttons.
@@ -68,7 +69,7 @@ namespace GameTests
         [Fact]
         public void ChestsOpenFreeByAdAndForDiamonds()
         {
-            Boot();
+            string data = Boot();
             Menu("ButtonGacha");
             Assert.Equal("Free (1)", Play.Text("ButtonFreeChest_0/FreeText"));
             // The first chest of a player without equipment holds a piece of equipment.
@@ -95,6 +96,15 @@ namespace GameTests
             Assert.True(Equipments() > equipments);
             Play.Do("click ButtonSkipChest", "click PopupAllShop/ButtonClose");
             AllClosed();
+
+            // Restarted under another region setting, the next free chest still waits for its time.
+            Play.Do("quit");
+            Play.InCulture("th-TH", () =>
+            {
+                Play.Boot(data);
+                Assert.Equal(0, Gm.GetDailyFreeChest());
+            });
+            Play.NoException();
         }
 
         [Fact]

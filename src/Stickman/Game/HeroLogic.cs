@@ -566,8 +566,8 @@ namespace Stickman.Game
         public void Evolve(object[] args = null)
         {
             // Checked against MaxEvolutionLevel first, so EvolveCost is not read past the last
-            // level.
-            if (mCharacterStat.EvolutionLevel >= MaxEvolutionLevel || (mCharacterStat as HeroStat).EvolutionPieceCollected < EvolveCost)
+            // level; EvolveCost <= 0 is the -1 sentinel that marks no further evolution.
+            if (mCharacterStat.EvolutionLevel >= MaxEvolutionLevel || EvolveCost <= 0 || (mCharacterStat as HeroStat).EvolutionPieceCollected < EvolveCost)
                 return;
             (mCharacterStat as HeroStat).Evolution(mCharacterInfo, EvolveCost);
             mGraphicIndex++;

@@ -83,8 +83,9 @@ namespace Stickman.Game
                 Hp = heroInfor.Hp;
                 Damage = heroInfor.Damage;
             }
-            // Purchase_Cost and Base_Speed are fed to the upgrade formula while Current_Level
-            // still equals Level, so the price is for the level after this one.
+            // Purchase_Cost and Base_Speed are fed to the upgrade formula with Current_Level
+            // equal to Level, as in LevelUp, so the price is for the level after this one.
+            _Expression.AddConst("Current_Level", () => Level);
             _Expression.AddConst("Purchase_Cost", () => 25);
             _Expression.AddConst("Base_Speed", () => heroInfor.AttackSpeed);
             DamageUpgradePrice = _Expression.EvaluateExpression(heroInfor.UpgradeFormular).Value;

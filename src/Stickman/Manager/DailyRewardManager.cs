@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using AFramework;
+using System.Globalization;
 
 namespace Stickman.Manager
 {
@@ -73,7 +74,7 @@ namespace Stickman.Manager
             /// </summary>
             public DailyRewardSaveData()
             {
-                NextTime = DateTime.UtcNow.Date.ToString();
+                NextTime = DateTime.UtcNow.Date.ToString(CultureInfo.InvariantCulture);
                 ClaimedDay = 0;
             }
         }
@@ -84,12 +85,12 @@ namespace Stickman.Manager
         {
             // Claimable once the stored next time has passed, e.g. midnight UTC after the last
             // claim.
-            return ((DateTime.UtcNow - DateTime.Parse(mData.NextTime)).TotalSeconds > 0);
+            return ((DateTime.UtcNow - DateTime.Parse(mData.NextTime, CultureInfo.InvariantCulture)).TotalSeconds > 0);
         }
 
         public double GetRemainTime()
         {
-            return (DateTime.Parse(mData.NextTime) - DateTime.UtcNow).TotalSeconds;
+            return (DateTime.Parse(mData.NextTime, CultureInfo.InvariantCulture) - DateTime.UtcNow).TotalSeconds;
         }
 
         public int GetClaimedDay()
@@ -119,7 +120,7 @@ namespace Stickman.Manager
             var reward = mDailyRewardConfig.GetConfigList()[curmodday];
 
             // The next claim opens at the following UTC midnight, not 24 hours after this claim.
-            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString();
+            mData.NextTime = DateTime.UtcNow.Date.AddDays(1).ToString(CultureInfo.InvariantCulture);
             mData.ClaimedDay++;
 
             switch (reward.Type)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using com.spacepuppy.Collections;
 using AFramework;
 using UnityEngine;
+using System.Globalization;
 
 namespace Stickman.Manager
 {
@@ -102,8 +103,8 @@ namespace Stickman.Manager
 			DailyFreeChest = 1;
             DailyFreeCasino = 1;
             // Set far in the past so the first free gacha and casino are available at once.
-            NextFreeGacha = DateTime.UtcNow.AddDays(-99).ToString();
-            NextFreeCasino = DateTime.UtcNow.AddDays(-99).ToString();
+            NextFreeGacha = DateTime.UtcNow.AddDays(-99).ToString(CultureInfo.InvariantCulture);
+            NextFreeCasino = DateTime.UtcNow.AddDays(-99).ToString(CultureInfo.InvariantCulture);
             StarterPack1Time = string.Empty;
 
             DoubleGoldBuffTime = 0;

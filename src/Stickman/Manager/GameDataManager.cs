@@ -12,6 +12,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Stickman.UI;
 using UnityEngine.SceneManagement;
+using System.Globalization;
 
 namespace Stickman.Manager
 {
@@ -111,7 +112,7 @@ namespace Stickman.Manager
                 if (mData.DailyFreeChest < 0)
                 {
                     mData.DailyFreeChest = 0;
-                    mData.NextFreeGacha = SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString();
+                    mData.NextFreeGacha = SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString(CultureInfo.InvariantCulture);
                     if (EventOnFreeGacha != null)
                     {
                         EventOnFreeGacha();
@@ -123,7 +124,7 @@ namespace Stickman.Manager
                     // NextFreeGacha, one free daily chest is granted. NextFreeGacha is read
                     // through the singleton, which is this same instance.
                     span = SingletonMono<TimeServer>.instance.CurrentDateTime -
-                           DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha);
+                           DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha, CultureInfo.InvariantCulture);
                     if (span.TotalMilliseconds > 0)
                     {
                         mData.DailyFreeChest = 1;
@@ -140,7 +141,7 @@ namespace Stickman.Manager
                 {
                     mData.DailyFreeCasino = 0;
                     mData.NextFreeCasino =
-                        SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString();
+                        SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString(CultureInfo.InvariantCulture);
                     if (EventOnFreeCasino != null)
                     {
                         EventOnFreeCasino();
@@ -149,7 +150,7 @@ namespace Stickman.Manager
                 else if (mData.DailyFreeCasino == 0)
                 {
                     span = SingletonMono<TimeServer>.instance.CurrentDateTime -
-                           DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeCasino);
+                           DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeCasino, CultureInfo.InvariantCulture);
                     if (span.TotalMilliseconds > 0)
                     {
                         mData.DailyFreeCasino = 1;
@@ -1115,11 +1116,11 @@ namespace Stickman.Manager
             // Other packs last pack.HourLimit hours from now.
             if (packname == PopupAllShop_PackageTab.DailyBoostPack || packname == PopupAllShop_PackageTab.NoelPack)
             {
-                item.TimeExpired = DateTime.UtcNow.Date.AddDays(1).AddTicks(-1).ToString();
+                item.TimeExpired = DateTime.UtcNow.Date.AddDays(1).AddTicks(-1).ToString(CultureInfo.InvariantCulture);
             }
             else
             {
-                item.TimeExpired = DateTime.UtcNow.AddHours(hour).ToString();
+                item.TimeExpired = DateTime.UtcNow.AddHours(hour).ToString(CultureInfo.InvariantCulture);
             }
             if (EventOnIAPBundleUpdated != null)
             {
@@ -1210,7 +1211,7 @@ namespace Stickman.Manager
             // TimeExpired always counts as a new day.
             if (item.State == BundleItemData.eBundleState.NOT_AVAILABLE
                 || ((item.State == BundleItemData.eBundleState.EXPIRED
-                    || item.State == BundleItemData.eBundleState.BOUGHT) && (string.IsNullOrEmpty(item.TimeExpired) || DateTime.Parse(item.TimeExpired).Day != DateTime.UtcNow.Day)))
+                    || item.State == BundleItemData.eBundleState.BOUGHT) && (string.IsNullOrEmpty(item.TimeExpired) || DateTime.Parse(item.TimeExpired, CultureInfo.InvariantCulture).Day != DateTime.UtcNow.Day)))
 
             {
                 BundleSetAvailable(packname, true);

@@ -290,6 +290,8 @@ namespace Stickman.Manager
                 {
                     mTempList = new List<List<EquipmentData>>();
                 }
+                // A second load starts the per-hero lists afresh instead of adding to them.
+                mTempList.Clear();
 
                 int heroCount = Singleton<ConfigManager>.instance.mConfigHeroes.GetConfigHeroes().Count;
                 // One list per configured hero, so every item's CharacterRequirement[0] must be

@@ -632,13 +632,13 @@ namespace Stickman.Manager
                 return mEnemyHp;
             });
             mEnemyGold = parser.EvaluateExpression(data.EN_REWARD).Value;
-            // The enemy count is converted through float and truncated to an int. For example, 7.9
-            // becomes 7.
-            mEnemyNum = (int)parser.EvaluateExpression(data.WAVE_EN).Value.ToFloat();
             parser.AddConst("EN_REWARD", () =>
             {
                 return mEnemyGold;
             });
+            // The enemy count is converted through float and truncated to an int. For example, 7.9
+            // becomes 7.
+            mEnemyNum = (int)parser.EvaluateExpression(data.WAVE_EN).Value.ToFloat();
             parser.AddConst("WAVE_EN", () =>
             {
                 return (BigInteger)mEnemyNum;

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using System.Globalization;
 
 namespace Stickman.UI
 {
@@ -209,7 +210,7 @@ namespace Stickman.UI
 		{
 			if (SingletonMono<GameDataManager>.instance.GetDailyFreeChest() == 0 && SingletonMono<TimeServer>.instance.IsServerTime)
 			{
-				double num = (DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha) - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
+				double num = (DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha, CultureInfo.InvariantCulture) - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
 				FreeCountdownText.gameObject.SetActive(true);
 				FreeCountdownText.Parse(Mathf.FloorToInt((float)(num / 3600.0)), Mathf.FloorToInt((float)(num % 3600.0) / 60f), Mathf.CeilToInt((float)(num % 60.0)));
 			}

@@ -9,6 +9,7 @@ using Stickman.Manager;
 using Stickman.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 namespace Stickman.UI
 {
@@ -354,7 +355,7 @@ namespace Stickman.UI
         {
             FreeCountDown.gameObject.SetActive(true);
             // NextFreeCasino must be a parseable date string; Parse throws otherwise.
-            DateTime nextTime = DateTime.Parse(GameDataManager.instance.NextFreeCasino);
+            DateTime nextTime = DateTime.Parse(GameDataManager.instance.NextFreeCasino, CultureInfo.InvariantCulture);
             var waitTime = new WaitForEndOfFrame();
 
             // Update Countdown info

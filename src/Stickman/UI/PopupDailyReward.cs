@@ -142,12 +142,16 @@ namespace Stickman.UI
             VideoButton.onClick.AddListener(() => {
                 if (AdsManager.instance.IsVideoAvaiable())
                 {
-                    AdsManager.instance.ShowVideo();
+                    AdsManager.instance.ShowVideo((AdsManager.AdsVideoEndError adsResult) =>
+                    {
+                        // The video claim, paid only for a video watched to its end, is twice the
+                        // normal claim, with the double-daily bonus stacked on top: 2, or 4 when
+                        // doubled.
+                        if (adsResult == AdsManager.AdsVideoEndError.None)
+                            DailyRewardManager.instance.ClaimReward(2*(GameDataManager.instance.IsDoubleDaily() ? 2 : 1));
+                        UpdateUI();
+                    });
                     VideoButton.interactable = false;
-                    // The video claim is twice the normal claim, with the double-daily bonus
-                    // stacked on top: 2, or 4 when doubled.
-                    DailyRewardManager.instance.ClaimReward(2*(GameDataManager.instance.IsDoubleDaily() ? 2 : 1));
-                    UpdateUI();
                 }
                 else
                 {

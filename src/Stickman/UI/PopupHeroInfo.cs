@@ -199,10 +199,10 @@ namespace Stickman.UI
         #region Logic
         private void OnHeroSelected(int id)
         {
-            // Index comes from the hero selected before this call, not from the new id, so the
-            // enable below and the links added further down use the old hero's notice block. Each
-            // hero owns five consecutive notice slots, so hero 2 starts at Base + 10. Abs keeps a
-            // negative coming-soon id from stepping below the base.
+            // Index first comes from the hero selected before this call, for the enable below, and
+            // then from the new hero, for the links added further down. Each hero owns five
+            // consecutive notice slots, so hero 2 starts at Base + 10. Abs keeps a negative
+            // coming-soon id from stepping below the base.
             int index = Mathf.Abs(mLastHeroSelected.HeroId);
             mLastHeroSelected.HeroButton.interactable = true;
             //Remove all notices
@@ -213,14 +213,15 @@ namespace Stickman.UI
             NoticeManager.instance.GetNotice(eNoticeLocation.PopupHeroInfo_Hero_LevelUp).RemoveAllLink();
             NoticeManager.instance.GetNotice(eNoticeLocation.PopupHeroInfo_Hero_SkillUp).RemoveAllLink();
 
-            // The previous hero's badge object is switched back on before the selection moves. Its
-            // own slot is switched off again at the end of this method.
+            // The previous hero's badge object is switched back on before the selection moves. The
+            // new hero's slot is switched off at the end of this method.
             NoticeManager.instance.GetObject((eNoticeLocation)((int)eNoticeLocation.PopupHeroInfo_Hero_Base + 5 * index)).SetEnable(true);
 
 
             // From here on mLastHeroSelected is the new hero. Id is an index into HeroButton, so
             // it has to stay inside that array's bounds.
             mLastHeroSelected = HeroButton[id];
+            index = Mathf.Abs(mLastHeroSelected.HeroId);
             mLastHeroSelected.HeroButton.interactable = false;
             // Opening a hero clears its "new" badge. These slots use one per hero (NewBase + id),
             // not the five-per-hero stride.

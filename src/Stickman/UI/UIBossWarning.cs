@@ -43,9 +43,9 @@ namespace Stickman.UI
                 ShowWarning(false);
                 return;
             }
-            // deltaTime is already scaled, so dividing by timeScale makes one cycle take Period
-            // unscaled seconds.
-            Timer += Time.deltaTime / (Period * Time.timeScale);
+            // Unscaled time makes one cycle take Period real seconds, even while the game is
+            // paused.
+            Timer += Time.unscaledDeltaTime / Period;
             while(Timer > 1)
             {
                 Timer--;
