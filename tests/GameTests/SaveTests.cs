@@ -38,7 +38,7 @@ namespace GameTests
             InventoryManager.instance.AddEquipment(InventoryManager.instance.GenerateEquipment(1));
             SettingManager.instance.ViewBossIntro(3);
             int heroes = ((HeroesManager.HeroData)HeroesManager.instance.GetData()).HeroDataList.Count;
-            int items = Enumerable.Range(0, 6).Sum(h => InventoryManager.instance.GetHeroEquipments(h).Count);
+            int items = ShopTests.Equipments();
             Assert.True(heroes >= 2);
             SaveGameManager.instance.Save(true, true);
 
@@ -61,7 +61,7 @@ namespace GameTests
             Assert.True(GameDataManager.instance.IsGiftClaimed("SOMECODE"));
             Assert.True(((GameData)GameDataManager.instance.GetData()).BundleData.ContainsKey(PopupAllShop_PackageTab.FingerPack));
             Assert.Equal(heroes, ((HeroesManager.HeroData)HeroesManager.instance.GetData()).HeroDataList.Count);
-            Assert.Equal(items, Enumerable.Range(0, 6).Sum(h => InventoryManager.instance.GetHeroEquipments(h).Count));
+            Assert.Equal(items, ShopTests.Equipments());
             Assert.True(SettingManager.instance.IsBossIntroPlayed(3));
         }
 

@@ -51,7 +51,7 @@ namespace GameTests
             Assert.Null(PopUpManager.instance.GetCurrentPopup());
         }
 
-        static int Equipments()
+        internal static int Equipments()
         {
             return Enumerable.Range(0, HeroesManager.instance.MaxHero).Sum(i => InventoryManager.instance.GetHeroEquipments(i).Count);
         }
