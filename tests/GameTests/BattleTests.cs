@@ -99,6 +99,11 @@ namespace GameTests
             Assert.Equal("Wave 1/10", Play.Text("WaveInfo/WaveText"));
             Assert.True(Kills >= 19);
             Assert.Equal(GameDataManager.instance.GetCurrentGold().ToDisplayString(), Gold);
+            // From stage 5 the Mermaid shoots too; each bullet is gone once it has hit.
+            GoToStage(5);
+            long kills = Kills;
+            Assert.True(WaitFor(() => Kills > kills + 3, 60f));
+            Assert.True(UnityEngine.Object.FindObjectsOfType<Bullet>().Length <= 2);
             NoException();
         }
 

@@ -74,7 +74,7 @@ namespace Stickman.Game
 			{
 				var paths = new Vector3[2] { from, to };
 				
-				transform.DOPath(paths, mDuration, PathType.Linear, PathMode.Full3D).OnComplete(DealDamage);
+				transform.DOPath(paths, mDuration, PathType.Linear, PathMode.Full3D).OnComplete(OnReachTarget);
 			}
 			else
 			{
@@ -84,7 +84,7 @@ namespace Stickman.Game
 
 				var paths = new Vector3[3] { from, control, to};
 				
-				transform.DOPath(paths, mDuration, PathType.CatmullRom, PathMode.Full3D).OnComplete(DealDamage);
+				transform.DOPath(paths, mDuration, PathType.CatmullRom, PathMode.Full3D).OnComplete(OnReachTarget);
 			}
 			
 			if(mIsArrow)
@@ -108,10 +108,23 @@ namespace Stickman.Game
 			}
 		}
 		
+		/// <summary>
+		/// The plain bullet's end of flight. Subclasses fly and end themselves; here, with no
+		/// delay and no Spine animation to remove it later, the bullet goes once it has hit.
+		/// </summary>
+		private void OnReachTarget()
+		{
+			DealDamage();
+			if(DelayTime <= 0.0f && mSkeletonAnimation == null)
+			{
+				Destroy(gameObject);
+			}
+		}
+
 		protected void DealDamage()
 		{
 			// With a delay the coroutine destroys the object itself when there is no Spine
-			// animation; without a delay and without Spine nothing here destroys it.
+			// animation; without a delay the caller ends the bullet.
 			if(DelayTime > 0.0f)
 			{
 				StartCoroutine(CRApplyDamage(DelayTime));

@@ -349,14 +349,14 @@ namespace Stickman.Game
             foreach (var victim in targets) {
                 if (mCharacterInfo.RangeAttack) {
                     var attackPos = Vector3.zero;
-                    // Unlike the lookups above, this index uses EvolutionLevel without clamping;
-                    // the spawn offset is picked by the graphic's current attack counter.
-                    if (mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].BulletSpawnPosEx != null) {
+                    // As in the lookups above, a negative EvolutionLevel reads level 0; the spawn
+                    // offset is picked by the graphic's current attack counter.
+                    if (mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletSpawnPosEx != null) {
                         int index = mCharacterGraphic.AttackCounter;
                         attackPos = new Vector3(
-                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].BulletSpawnPosEx[index].X,
-                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].BulletSpawnPosEx[index].Y,
-                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].BulletSpawnPosEx[index].Z);
+                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletSpawnPosEx[index].X,
+                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletSpawnPosEx[index].Y,
+                            mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletSpawnPosEx[index].Z);
                     }
 
                     var newBullet = Instantiate<GameObject>(mBulletPrefab, transform.position + attackPos, Quaternion.identity);

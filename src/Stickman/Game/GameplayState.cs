@@ -37,8 +37,8 @@ namespace Stickman.Game
 
 			int pixelDragThreshold = EventSystem.current.pixelDragThreshold;
 			// Scales the drag threshold by whole hundreds of dpi, e.g. 5 px at 320 dpi becomes 15.
-			// Below 50 dpi the multiplier rounds to 0.
-			pixelDragThreshold *= Mathf.RoundToInt( Screen.dpi / 100f );
+			// Below 150 dpi, or an unknown dpi of 0, it stays as it is.
+			pixelDragThreshold *= Mathf.Max( 1, Mathf.RoundToInt( Screen.dpi / 100f ) );
 			EventSystem.current.pixelDragThreshold = pixelDragThreshold;
 
 			// Every manager registers its save data before the single Load call below. Init runs

@@ -670,7 +670,7 @@ namespace Stickman.Game
             var heroStat = mCharacterStat as HeroStat;
             // Evolution notices are spaced EVOLUTION_OFFSET apart per hero id.
             Singleton<NoticeManager>.instance.GetNotice((eNoticeLocation)((int)eNoticeLocation.Hero_Evol1 + (int)eNoticeLocation.EVOLUTION_OFFSET * mCharacterInfo.id)).Value =
-                    Singleton<HeroesManager>.instance.IsHeroUnlocked(mCharacterInfo.id) && heroStat.EvolutionLevel < MaxEvolutionLevel && heroStat.EvolutionPieceCollected >= EvolveCost;
+                    Singleton<HeroesManager>.instance.IsHeroUnlocked(mCharacterInfo.id) && heroStat.EvolutionLevel < MaxEvolutionLevel && EvolveCost > 0 && heroStat.EvolutionPieceCollected >= EvolveCost;
         }
 
         private void OnAdsViewed(int total)

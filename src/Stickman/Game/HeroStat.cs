@@ -53,7 +53,7 @@ namespace Stickman.Game
         {
             mHeroInfo = heroInfor;
 
-            if (targetLevel < 0)
+            if (targetLevel <= 0)
             {
                 targetLevel = 1;
             }

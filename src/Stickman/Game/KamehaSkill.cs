@@ -46,14 +46,16 @@ namespace Stickman.Game
             }
             var bullet = Object.Instantiate(ResourceManager.Load<GameObject>(skillPath)).GetComponent<Kameha>();
             Vector3 spawnPos = Vector3.zero;
+            Vector3 targetPosition = mTargetPosition;
             if (mStat.BulletSpawnPosEx != null)
             {
                 spawnPos = new Vector3(mStat.BulletSpawnPosEx.X, mStat.BulletSpawnPosEx.Y, mStat.BulletSpawnPosEx.Z);
-                // The beam aims at the same height offset it spawns at, so it stays level.
-                mTargetPosition.y += mStat.BulletSpawnPosEx.Y;
+                // The beam aims at the same height offset it spawns at, so it stays level; the
+                // offset is added to a copy, so a cast that keeps the old target adds it once.
+                targetPosition.y += mStat.BulletSpawnPosEx.Y;
             }
             bullet.transform.position = mOwner.transform.position + spawnPos;
-            bullet.Init(this, mTargetPosition);
+            bullet.Init(this, targetPosition);
         }
 
         public void OnHitTarget()

@@ -41,6 +41,12 @@ namespace Stickman.Game.SkillEffect
             _rate += mStats.Damage / 100f;
         }
 
+        void OnDestroy()
+        {
+            // The static event outlives an owner destroyed before Remove runs.
+            CharacterLogic.OnBuffAllCritDamEvent -= BuffCrit;
+        }
+
         public void Remove()
         {
             CharacterLogic.OnBuffAllCritDamEvent -= BuffCrit;

@@ -40,6 +40,12 @@ namespace Stickman.Game.SkillEffect
             _rate += mStats.Damage / 100f;
         }
 
+        void OnDestroy()
+        {
+            // The static event outlives an owner destroyed before Remove runs.
+            CharacterLogic.OnBuffAllCritRateEvent -= BuffCrit;
+        }
+
         public void Remove()
         {
             CharacterLogic.OnBuffAllCritRateEvent -= BuffCrit;

@@ -41,6 +41,12 @@ namespace Stickman.Game.SkillEffect
             _dmg.DamagePercent += mStats.Damage / 100f;
         }
 
+        void OnDestroy()
+        {
+            // The static event outlives an owner destroyed before Remove runs.
+            CharacterLogic.OnBuffAllAttackEvent -= BuffDamege;
+        }
+
         public void Remove()
         {
             CharacterLogic.OnBuffAllAttackEvent -= BuffDamege;

@@ -42,6 +42,12 @@ namespace Stickman.Game.SkillEffect
             percent += mStats.Damage;
         }
 
+        void OnDestroy()
+        {
+            // The static event outlives an owner destroyed before Remove runs.
+            CharacterLogic.OnBuffDiamondDropRateEvent -= BuffDiamondDropRate;
+        }
+
         public void Remove()
         {
             CharacterLogic.OnBuffDiamondDropRateEvent -= BuffDiamondDropRate;

@@ -37,6 +37,12 @@ namespace Stickman.Game.SkillEffect
 			_gold += mStats.Damage/100f;
 		}
 
+		void OnDestroy()
+		{
+			// The static event outlives an owner destroyed before Remove runs.
+			CharacterLogic.OnBuffBossGoldEvent -= BuffGold;
+		}
+
 		/// <summary>
 		/// Unsubscribing before Destroy keeps the static event from calling a destroyed component.
 		/// </summary>

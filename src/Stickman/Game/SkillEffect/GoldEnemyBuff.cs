@@ -37,6 +37,12 @@ namespace Stickman.Game.SkillEffect
 			_gold += mStats.Damage/100f;
 		}
 
+		void OnDestroy()
+		{
+			// The static event outlives an owner destroyed before Remove runs.
+			CharacterLogic.OnBuffEnemyGoldEvent -= BuffGold;
+		}
+
 		public void Remove(){
             CharacterLogic.OnBuffEnemyGoldEvent -= BuffGold;
             Destroy (this);

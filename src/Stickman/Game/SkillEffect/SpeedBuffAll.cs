@@ -40,6 +40,12 @@ namespace Stickman.Game.SkillEffect
             _speed += mStats.Damage / 100f;
         }
 
+        void OnDestroy()
+        {
+            // The static event outlives an owner destroyed before Remove runs.
+            CharacterLogic.OnBuffAllSpeedEvent -= BuffSpeed;
+        }
+
         public void Remove()
         {
             // The static event outlives this component, so skipping this would leave a call to a
