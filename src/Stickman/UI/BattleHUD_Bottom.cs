@@ -69,6 +69,8 @@ namespace Stickman.UI
             var scale = HideBottomBarIcon.transform.localScale;
             scale.y = mIsShowUpgradeButtons ? 1 : -1;
             HideBottomBarIcon.transform.localScale = scale;
+            // A hide still running would otherwise finish last and leave the bar hidden.
+            LowerBar.transform.DOKill();
             LowerBar.transform.DOLocalMove(mLowerBarOriginPosition, 0.1f).OnComplete(() =>
             {
                 HideBottomBarButton.interactable = true;

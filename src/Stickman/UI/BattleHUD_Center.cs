@@ -21,6 +21,13 @@ namespace Stickman.UI
             Singleton<StagesManager>.instance.OnBossAppeared += OnMeetBoss;
         }
 
+        void OnDestroy()
+        {
+            // The stage manager outlives the HUD.
+            Singleton<StagesManager>.instance.OnMapNameChanged -= OnChangeMapName;
+            Singleton<StagesManager>.instance.OnBossAppeared -= OnMeetBoss;
+        }
+
         void OnChangeMapName()
         {
             // The text is set before the trigger so the animation shows the new name.

@@ -144,6 +144,21 @@ namespace Stickman.UI
             }
         }
 
+        void OnDestroy()
+        {
+            // The hero and the data manager outlive the panel.
+            if (mHeroLogic != null)
+            {
+                mHeroLogic.EventOnUnlocked      -= UpdateLockStatus;
+                mHeroLogic.EventOnDead          -= UpdateDeadStatus;
+                mHeroLogic.EventOnEvol          -= UpdateAvatar;
+                mHeroLogic.EventOnLeaderChanged -= UpdateLeaderStatus;
+                mHeroLogic.EventOnPlaySkill     -= UpdateSkill;
+
+                GameDataManager.instance.EventOnDelayGoldUpdated -= UpdateUpgradeButton;
+            }
+        }
+
         //-------------------------------------------------------------------------------------------------------
         void Update()
         {

@@ -52,6 +52,14 @@ namespace Stickman.UI
             });
         }
 
+        void OnDestroy()
+        {
+            // The stage and wave managers outlive the HUD.
+            StagesManager.instance.OnMapChanged -= UpdateMapStatusBar;
+            StagesManager.instance.OnWaveInfoChange -= UpdateLevelInfo;
+            WavesManager.instance.OnUpdateBossStatus -= UpdateBossStatus;
+        }
+
         //-------------------------------------------------------------------------------------------------------
         void UpdateMapStatusBar()
         {

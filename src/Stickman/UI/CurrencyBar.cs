@@ -49,6 +49,13 @@ namespace Stickman.UI
             DiamondPrefab = ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/UI/PopupPrefabs/Child/DiamondReward.prefab");
         }
 
+        void OnDestroy()
+        {
+            // The data manager outlives the bar.
+            SingletonMono<GameDataManager>.instance.EventOnDelayGoldUpdated -= OnGoldUpdated;
+            SingletonMono<GameDataManager>.instance.EventOnDiamondUpdated -= OnDiamondUpdated;
+        }
+
         void OnGoldUpdated()
         {
             BigInteger cGold = SingletonMono<GameDataManager>.instance.GetCurrentGold();

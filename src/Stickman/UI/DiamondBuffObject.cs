@@ -115,6 +115,7 @@ namespace Stickman.UI
                 yield return waitTime;
                 timeRemain = Mathf.CeilToInt(mSkillRemainTime());
             }
+            BuffFillImage.fillAmount = 0f;
             BuffRemainTime.text = "OFF";
         }
     }

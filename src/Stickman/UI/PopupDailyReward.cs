@@ -239,9 +239,11 @@ namespace Stickman.UI
 
             if (mRemainTime < 0)
             {
-                CurrentCooldown.gameObject.SetActive(false);
+                CurrentCooldown.gameObject.SetActive(true);
                 CurrentCooldown.text = "Can claim!!";
                 CurrentCooldown = null;
+                // The buttons and the day's text follow the manager again.
+                UpdateUI();
                 return;
             }
 

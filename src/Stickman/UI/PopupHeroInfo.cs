@@ -81,7 +81,7 @@ namespace Stickman.UI
             ElementHelpInfo.SetActive(false);
             StatHelpInfo.gameObject.SetActive(false);
 
-            // Subscriptions are made once here in Start and are never removed in the shown code.
+            // Subscriptions are made once here in Start and removed in OnDestroy.
             GameDataManager.instance.EventOnDelayGoldUpdated += OnGoldUpdated;
             InventoryManager.instance.EventOnEquipmentUpdated += UpdateEquipment;
             InventoryManager.instance.EventOnEquipmentUpdated += UpdateEquippedItem;
@@ -189,11 +189,32 @@ namespace Stickman.UI
             // Reselecting refreshes every panel, since event handlers return early while this
             // object is inactive and may have missed changes.
             if (mLastHeroSelected != null)
-                OnHeroSelected(mLastHeroSelected.HeroId);
+                OnHeroSelected(System.Array.IndexOf(HeroButton, mLastHeroSelected));
         }
 
         private void OnDisable()
         {
+        }
+
+        private void OnDestroy()
+        {
+            // The managers and the heroes outlive the popup.
+            GameDataManager.instance.EventOnDelayGoldUpdated -= OnGoldUpdated;
+            InventoryManager.instance.EventOnEquipmentUpdated -= UpdateEquipment;
+            InventoryManager.instance.EventOnEquipmentUpdated -= UpdateEquippedItem;
+            for (int i = 0; i < HeroButton.Length; ++i)
+            {
+                if (HeroButton[i].HeroLogic != null)
+                {
+                    HeroButton[i].HeroLogic.EventOnLeaderChanged -= UpdateLeader;
+                    HeroButton[i].HeroLogic.EventOnLevelUp -= OnLevelUp;
+                    HeroButton[i].HeroLogic.EventOnSkillUp -= OnSkillUp;
+                    HeroButton[i].HeroLogic.EventOnEquipmentUpdated -= UpdateEquipment;
+                    HeroButton[i].HeroLogic.EventOnEquipmentUpdated -= UpdateEquippedItem;
+                    HeroButton[i].HeroLogic.EventOnEvol -= UpdateHeroAnimation;
+                    HeroButton[i].HeroLogic.EventOnEvol -= UpdateEvol;
+                }
+            }
         }
         #endregion
         #region Logic

@@ -49,6 +49,17 @@ namespace Stickman.UI
             UpdateLeaderStatus();
         }
 
+        void OnDestroy()
+        {
+            // The hero outlives the button.
+            if (HeroLogic != null)
+            {
+                HeroLogic.EventOnLeaderChanged -= UpdateLeaderStatus;
+                HeroLogic.EventOnUnlocked -= UpdateLockStatus;
+                HeroLogic.EventOnEvol -= UpdateLockStatus;
+            }
+        }
+
         private void UpdateLeaderStatus()
         {
             LeaderImage.gameObject.SetActive(HeroLogic != null && HeroLogic.IsLeader());

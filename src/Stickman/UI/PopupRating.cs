@@ -66,11 +66,11 @@ namespace Stickman.UI {
             StringBuilder _sb_MailSubject = new StringBuilder();
             StringBuilder _sb_MailBody = new StringBuilder();
             _sb_MailBody.Append("Feedback ...\n\n\n\n").Append("-------------------------------\n").Append("We'd love to know how we make Super Hero better. \n\n").Append("-------------------------------\n").Append("Sent from ").Append(SystemInfo.deviceModel).Append("\n").Append("Id: ").Append(Utility.GetUDID());
-            // The mailto URL is built unescaped, so body text with "&" or "?" could split the
-            // query.
+            // Subject and body are escaped, so spaces, brackets and line breaks stay inside the
+            // mailto query.
             _sb_MailSubject.Append("mailto:").Append("support@studio.example");
-            _sb_MailSubject.Append("?subject=").Append("[Super Hero] Feedback User");
-            _sb_MailSubject.Append("&body=").Append(_sb_MailBody.ToString());
+            _sb_MailSubject.Append("?subject=").Append(System.Uri.EscapeDataString("[Super Hero] Feedback User"));
+            _sb_MailSubject.Append("&body=").Append(System.Uri.EscapeDataString(_sb_MailBody.ToString()));
             Application.OpenURL(_sb_MailSubject.ToString());
         }
     }
