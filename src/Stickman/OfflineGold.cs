@@ -18,6 +18,8 @@ namespace Stickman
         public event CustomDelegate.void_None OnHasOfflineGold;
 
         private float fStartCheckOfflineTime;
+        // Seconds since startup already added to PlayedTime in this session.
+        private long mPlayedTimeCounted;
 
         private void Awake()
         {
@@ -137,7 +139,8 @@ namespace Stickman
                 }
                 else
                 {
-                    SingletonMono<SettingManager>.instance.PlayedTime += (long) Time.realtimeSinceStartup;
+                    SingletonMono<SettingManager>.instance.PlayedTime += (long) Time.realtimeSinceStartup - mPlayedTimeCounted;
+                    mPlayedTimeCounted = (long) Time.realtimeSinceStartup;
                     SingletonMono<SettingManager>.instance.TriggerSave();
                 }
 

@@ -73,6 +73,11 @@ namespace GameTests
             Assert.Equal(0, GameDataManager.instance.GetCurrentDiamond());
             Assert.True(GameDataManager.instance.GetCurrentGold() == 0);
             Assert.Equal(1, GameDataManager.instance.GetModeData(0)[-1].Level);
+            // A save cut off mid-write reads as a new game too.
+            GameDataManager.instance.AddDiamond(5);
+            GameDataManager.instance.SetData("{\"Diamond\":7,\"Gold\":");
+            Assert.Equal(0, GameDataManager.instance.GetCurrentDiamond());
+            Assert.True(GameDataManager.instance.IsReady());
 
             // A negative diamond count is clamped; a save without claimed chapters can still claim one, once.
             string save = JsonUtility.ToJson(GameDataManager.instance.GetData()).Replace("\"Diamond\":0", "\"Diamond\":-5").Replace(",\"MapProgressClaimed\":[]", "");

@@ -523,7 +523,14 @@ namespace Stickman.Manager
             }
             else
             {
-                mData = JsonUtility.FromJson<GameData>(data);
+                try
+                {
+                    mData = JsonUtility.FromJson<GameData>(data);
+                }
+                catch (ArgumentException)
+                {
+                    mData = null;
+                }
             }
 
             if (mData == null)
@@ -932,9 +939,9 @@ namespace Stickman.Manager
 
         public int GetFreeChest(int chestId)
         {
-            // The wooden chest count includes the daily free chest. DailyFreeChest can be -1 right
-            // after use, which lowers the shown total by 1 until the cooldown finishes.
-            return mData.FreeChest[chestId] + (chestId == (int) ChestId.Wooden ? mData.DailyFreeChest : 0);
+            // The wooden chest count includes the daily free chest. DailyFreeChest is -1 right
+            // after use, until the cooldown starts, and then counts as none.
+            return mData.FreeChest[chestId] + (chestId == (int) ChestId.Wooden ? Mathf.Max(0, mData.DailyFreeChest) : 0);
         }
 
         public int GetDailyFreeChest()

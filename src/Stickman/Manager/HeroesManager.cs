@@ -268,6 +268,10 @@ namespace Stickman.Manager
                 {
                     HeroLogic hero = mNextHero2Unlock[0];
                     mHeroes[hero.CharacterInfo.id] = hero;
+                    // As in BuyHero: a saved locked entry (id 5 at -1) is replaced by the hero's
+                    // own stat at evolution level 0.
+                    mData.HeroDataList.RemoveAll(x => x.HeroID == hero.CharacterInfo.id);
+                    hero.CharacterStat.EvolutionLevel = 0;
                     mData.HeroDataList.Add((HeroStat)hero.CharacterStat);
                     hero.gameObject.SetActive(true);
                     Debug.LogError("TODO");

@@ -62,7 +62,7 @@ namespace Stickman.Manager
             }
             set
             {
-                mData.RateGame = true;
+                mData.RateGame = value;
             }
         }
 
