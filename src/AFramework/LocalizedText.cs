@@ -41,8 +41,10 @@ namespace AFramework
 
         void OnEnable()
         {
-            // Only enabled instances get language updates.
+            // Only enabled instances get language updates, so a change made while disabled is
+            // shown here.
             LocalizationManager.instance.EventOnLanguageChanged += Refresh;
+            Refresh();
         }
 
         void OnDisable()

@@ -192,10 +192,10 @@ namespace AFramework
                 Save = JsonUtility.FromJson<TutorialSave>(data);
             }
 
-            // IDs 15 and 16 are dropped on every load, so they never count as complete after a
-            // load.
-            Save.CompleteTutorialIDs.Remove(15);
-            Save.CompleteTutorialIDs.Remove(16);
+            // IDs 15 and 16 are dropped on every load, every copy, so they never count as complete
+            // after a load.
+            Save.CompleteTutorialIDs.RemoveAll(id => id == 15);
+            Save.CompleteTutorialIDs.RemoveAll(id => id == 16);
         }
 
         public bool OnTutorial
@@ -253,6 +253,8 @@ namespace AFramework
             // complete, so it can be triggered again.
             if (CutSceneManager.instance.IsOnCutScene)
             {
+                // This tutorial has not set the time scale, so QuitTutorial leaves it.
+                mScaleTimeSave = -1;
                 QuitTutorial(_info.id);
                 if (_onDone != null)
                     _onDone();
@@ -539,9 +541,10 @@ namespace AFramework
 
                 var buttonRect = button.GetComponent<RectTransform>().rect;
 
-                // The mask is 1.7 times the button's world size. Example: a 100x40 button at scale
-                // 1 gives 170x68.
+                // The mask is 1.7 times the button's world size, taken into the mask's own units.
+                // Example: a 100x40 button at scale 1 gives 170x68.
                 maskSize = Vector2.Scale(buttonRect.size, button.transform.lossyScale) * 1.7f;
+                maskSize = new Vector2(maskSize.x / mMask.lossyScale.x, maskSize.y / mMask.lossyScale.y);
 
                 // Offset by the rect centre so a button whose pivot is off-centre is still framed.
                 masktargetPos.x += buttonRect.center.x * button.transform.lossyScale.x;

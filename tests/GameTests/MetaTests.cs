@@ -263,15 +263,20 @@ namespace GameTests
         {
             Fresh();
             Play.Do("click ButtonClose");
+            // The canvas is scaled to half, as on a smaller screen.
+            UIManager.instance.transform.localScale = Vector3.one * 0.5f;
             int done = 0;
             TutorialManager.instance.TriggerTutorial(17, null, () => done++);
             TutorialManager.instance.TriggerTutorial(17, null, () => done++);
             Play.Wait(1f);
             Assert.Equal("Chapter complete! Check your map progress for rewards.", Play.Text("TutorialText"));
-            // A tap away from the marked button does nothing; one on it presses the button.
+            // A tap away from the marked button does nothing; one on it, near its edge, presses the button.
             Play.Do("tap 40 40", "wait 1");
             Assert.True(TutorialManager.instance.IsOnTutorial(17));
-            TapOn("ButtonMapProgress");
+            Button target = ButtonOf("ButtonMapProgress");
+            Rect rect = target.GetComponent<RectTransform>().rect;
+            Vector3 at = (target.transform.position - UIManager.instance.transform.position) / 0.5f;
+            Play.Do(FormattableString.Invariant($"tap {at.x + rect.center.x + rect.width * 0.45f + 360} {at.y + rect.center.y + 640}"));
             Play.Wait(1f);
             Assert.False(TutorialManager.instance.OnTutorial);
             Assert.True(IsOpen("PopupMapProcess"));
@@ -352,9 +357,13 @@ namespace GameTests
             Assert.Equal("Double all the gold you earn for 60 minutes.", Play.Text("SkillDescription"));
             Play.Do("click ButtonClose", "click ButtonBuffAuto");
             Assert.Equal("Your leader taps automatically for 10 minutes.", Play.Text("SkillDescription"));
-            // A language with no text asset shows the keys.
+            // A language with no text asset shows the keys, also on a text hidden during the change.
+            GameObject level = Host.Shell.Find<Text>("LevelNumText", t => true).gameObject;
+            level.SetActive(false);
             LocalizationManager.instance.LoadDefaultText("XX");
+            level.SetActive(true);
             Assert.Equal("TXT_LEVEL_NUM", Play.Text("LevelNumText"));
+            Assert.Equal("TXT_WAVE", Play.Text("WaveInfo/WaveText"));
             LocalizationManager.instance.LoadDefaultText("EN");
         }
 
