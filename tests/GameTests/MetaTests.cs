@@ -35,11 +35,13 @@ namespace GameTests
             return Host.Shell.Find<Button>(path, b => true);
         }
 
-        /// <summary>Taps the screen on the given button.</summary>
-        static void TapOn(string button)
+        /// <summary>Taps the screen on the given button, the given share of its width right of its centre.</summary>
+        static void TapOn(string button, float across = 0f)
         {
-            Vector3 at = ButtonOf(button).transform.position - UIManager.instance.transform.position;
-            Play.Do("tap " + (at.x + 360) + " " + (at.y + 640));
+            Button target = ButtonOf(button);
+            Rect rect = target.GetComponent<RectTransform>().rect;
+            Vector3 at = (target.transform.position - UIManager.instance.transform.position) / UIManager.instance.transform.localScale.x;
+            Play.Do(FormattableString.Invariant($"tap {at.x + rect.center.x + rect.width * across + 360} {at.y + rect.center.y + 640}"));
         }
 
         static bool Badge(string button, string badge = "Notice")
@@ -273,10 +275,7 @@ namespace GameTests
             // A tap away from the marked button does nothing; one on it, near its edge, presses the button.
             Play.Do("tap 40 40", "wait 1");
             Assert.True(TutorialManager.instance.IsOnTutorial(17));
-            Button target = ButtonOf("ButtonMapProgress");
-            Rect rect = target.GetComponent<RectTransform>().rect;
-            Vector3 at = (target.transform.position - UIManager.instance.transform.position) / 0.5f;
-            Play.Do(FormattableString.Invariant($"tap {at.x + rect.center.x + rect.width * 0.45f + 360} {at.y + rect.center.y + 640}"));
+            TapOn("ButtonMapProgress", 0.45f);
             Play.Wait(1f);
             Assert.False(TutorialManager.instance.OnTutorial);
             Assert.True(IsOpen("PopupMapProcess"));
