@@ -511,13 +511,13 @@ namespace AFramework
             });
 
             mTapAnimation = mTutorialFade.transform.Find("TutorialTap").gameObject;
-            var sequence1 = mTapAnimation.transform.GetChild(0);
+            var hand = mTapAnimation.transform.GetChild(0);
             // The hand bobs 50 units down and back, 0.5 s each way, without end.
-            sequence1.DOLocalMoveY(sequence1.localPosition.y - 50, 0.5f).SetLoops(-1, LoopType.Yoyo);
+            hand.DOLocalMoveY(hand.localPosition.y - 50, 0.5f).SetLoops(-1, LoopType.Yoyo);
 
             mFairyGroup = mTutorialFade.transform.GetChild(2);
-            var sequence2 = mFairyGroup.transform.FindDeepChild("Wings");
-            sequence2.DOLocalRotate(new Vector3(0, 0, 180), 0.2f).SetLoops(-1);
+            var wings = mFairyGroup.transform.FindDeepChild("Wings");
+            wings.DOLocalRotate(new Vector3(0, 0, 180), 0.2f).SetLoops(-1);
         }
 
         /// <summary>
