@@ -40,9 +40,7 @@ namespace AFramework
                 return;
 
             // Example: "UI/Menus" and "Shop" give "UI/Menus/Shop.prefab".
-            GameObject load = ResourceManager.Load<GameObject>(string.Format("{0}/{1}.prefab", DefaultDataPath, menuName));
-
-            mPreLoad[menuName] = load;
+            mPreLoad[menuName] = ResourceManager.Load<GameObject>(string.Format("{0}/{1}.prefab", DefaultDataPath, menuName));
         }
 
         public BaseMenu InstantiateMenu(string menuName)
