@@ -46,7 +46,7 @@ namespace Stickman.Game
         /// </summary>
         public static readonly int[] sEvolStatBoost_Santa = new int[] { 0, 0, 120, 330, 660, 1200 };
 
-        private const float AUTO_TAP_PER_SECOND = 0.2f;
+        private const float AUTO_TAP_INTERVAL = 0.2f;
 
         /// <summary>
         /// Static, so all heroes share one auto-tap accumulator; only the leader advances it.
@@ -281,17 +281,15 @@ namespace Stickman.Game
                 return;
             }
 
-            var atkSpeed = GetNormalAttackSpeed(mCharacterStat.AttackSpeed);
-
             if (SingletonMono<GameDataManager>.instance.IsAuto() && (this.mCharacterStat as HeroStat).IsLeader)
             {
                 mAutoTapTime += dt;
 
                 // Example: with 0.2 s per tap and dt 0.25, one tap fires and 0.05 carries over.
                 // Only one tap fires per frame, even when dt spans several intervals.
-                if (mAutoTapTime / AUTO_TAP_PER_SECOND >= 1)
+                if (mAutoTapTime / AUTO_TAP_INTERVAL >= 1)
                 {
-                    mAutoTapTime %= AUTO_TAP_PER_SECOND;
+                    mAutoTapTime %= AUTO_TAP_INTERVAL;
                     NormalAttack();
                     // Resetting the attack timer keeps the regular timed attack in the base update
                     // from firing right after a tap.
@@ -460,9 +458,9 @@ namespace Stickman.Game
             }
         }
 
-        public void UnlockItemSlot(int num)
+        public void UnlockItemSlot(int count)
         {
-            (mCharacterStat as HeroStat).EquipSlot += num;
+            (mCharacterStat as HeroStat).EquipSlot += count;
 
             if (EventOnEquipmentUpdated != null)
             {
@@ -480,7 +478,7 @@ namespace Stickman.Game
                 old.x = 0;
                 GraveSprite.transform.localScale = old;
                 // The scale-in reuses the 0.2 s auto-tap interval as its duration.
-                GraveSprite.transform.DOScaleX(oldX, AUTO_TAP_PER_SECOND);
+                GraveSprite.transform.DOScaleX(oldX, AUTO_TAP_INTERVAL);
                 GraveSprite.SetActive(true);
             }
         }
@@ -581,7 +579,6 @@ namespace Stickman.Game
             mCharacterGraphic = Object.Instantiate(ResourceManager.Load<GameObject>(GameDefaultConfig.AssetHeroPath + mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel].HeroGraphicPrefabPath)).GetComponent<HeroGraphic>();
             mCharacterGraphic.transform.SetParent(transform, false);
             mCharacterGraphic.transform.SetAsFirstSibling();
-            var dmg = mCurrentDamage;
             mCharacterGraphic.Init();
             // The collider comes from the new graphic; melee dash positions depend on its bounds.
             mBoxCollider = mCharacterGraphic.GetComponent<BoxCollider2D>();
@@ -598,7 +595,6 @@ namespace Stickman.Game
                 EventOnEvol();
             }
 
-            var evolvedDmg = mCurrentDamage;
             SingletonMono<CutSceneManager>.instance.StartEvolutionCutScene(this, mCharacterInfo, mCharacterStat,
                 new System.Action(() =>
                 {
