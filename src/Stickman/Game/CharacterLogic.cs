@@ -238,8 +238,7 @@ namespace Stickman.Game
                 mBulletPrefab = null;
 
                 if (!string.IsNullOrEmpty(mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletPrefabPath)) {
-                    var str = mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletPrefabPath;
-                    mBulletPrefab = ResourceManager.Load<GameObject>(str);
+                    mBulletPrefab = ResourceManager.Load<GameObject>(mCharacterInfo.EvolutionLevelInfos[mCharacterStat.EvolutionLevel > 0 ? mCharacterStat.EvolutionLevel : 0].BulletPrefabPath);
                 }
 
                 mNormalAttackHitEffectOnTarget = null;
@@ -496,7 +495,7 @@ namespace Stickman.Game
                     // then heals.
                     realDamage = _damage.GetValue()*(100 - mCurrentArmor)/100; // armor
                     if (mCharacterGraphic != null) {
-                        mGraphicEffects.Add(mCharacterGraphic.gameObject.AddComponent(Type.GetType("Stickman.Game.CharacterHurtEffect")));
+                        mGraphicEffects.Add(mCharacterGraphic.gameObject.AddComponent(typeof(CharacterHurtEffect)));
                         // mCanBeHit is false while this character is mid-attack or casting, so hit
                         // reactions and splash only start from an enemy that is not busy.
                         if (this is EnemyLogic && mCanBeHit) {
@@ -607,17 +606,17 @@ namespace Stickman.Game
         /// </summary>
         protected virtual BigInteger GetMaxHp(BigInteger baseHP) {
             BigInteger _baseHp = new BigInteger(baseHP);
-            float bigOne = 1f;
+            float hpMultiplier = 1f;
             if (OnBuffHPEvent != null) {
-                OnBuffHPEvent(ref bigOne);
+                OnBuffHPEvent(ref hpMultiplier);
             }
 
             if (this as HeroLogic) {
-                bigOne += HeroLogic.EvolveStatBoost(mCharacterInfo.id, mCharacterStat.EvolutionLevel) / 100f;
+                hpMultiplier += HeroLogic.EvolveStatBoost(mCharacterInfo.id, mCharacterStat.EvolutionLevel) / 100f;
             }
 
             // The cast keeps the fraction of the multiplier.
-            _baseHp *= (BigInteger)bigOne;
+            _baseHp *= (BigInteger)hpMultiplier;
             return _baseHp;
         }
 
@@ -742,7 +741,7 @@ namespace Stickman.Game
                 }
             }
             else {
-                var newFx = UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + fxInfo.PrefabPath),
+                UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + fxInfo.PrefabPath),
                             newPos, Quaternion.identity);
             }
         }
