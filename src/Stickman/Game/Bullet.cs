@@ -95,7 +95,7 @@ namespace Stickman.Game
 			
 				// Cosine of the angle to +X; Acos gives only 0 to 180 degrees, so the sign is
 				// taken from the vertical direction below.
-				float m_cosB = Vector3.Dot(to - from, new Vector3(1.0f, 0.0f, 0.0f)) / Vector3.Distance(to, from);
+				float cosB = Vector3.Dot(to - from, new Vector3(1.0f, 0.0f, 0.0f)) / Vector3.Distance(to, from);
 				
 				float direction = 1.0f;
 				
@@ -104,7 +104,7 @@ namespace Stickman.Game
 					direction = -1.0f;
 				}
 				
-				transform.Rotate(new Vector3(0.0f,0.0f,direction * Mathf.Acos(m_cosB) * Mathf.Rad2Deg)) ;		
+				transform.Rotate(new Vector3(0.0f,0.0f,direction * Mathf.Acos(cosB) * Mathf.Rad2Deg)) ;		
 			}
 		}
 		
@@ -171,8 +171,7 @@ namespace Stickman.Game
 				{
 					foreach(var kvp in AFramework.Singleton<HeroesManager>.instance.Heroes)
 					{
-						var hero = kvp.Value;
-						targets.Add(hero);
+						targets.Add(kvp.Value);
 					}
 				}
 				

@@ -43,8 +43,7 @@ namespace Stickman.Game
 				{
 					foreach (var hero in HeroesManager.instance.Heroes)
 					{
-						var logic = hero.Value as HeroLogic;
-						target.Add(logic);
+						target.Add(hero.Value);
 					}
 				}
 				if ((mStat.TargetSide & eTargetSide.ETS_ENEMY) != 0 && mStat.NumTarget != -2)
@@ -86,8 +85,7 @@ namespace Stickman.Game
 				// mStat.Damage is a percent of CurrentDamage, and its sign is ignored; 150 makes
 				// 1.5 times the damage.
 				_dmg = _dmg * BigInteger.Abs(mStat.Damage) / 100;
-				Damage.eDamageType _dmgType = Damage.eDamageType.EDT_Normal;
-				Damage _damage = new Damage(_dmg, _dmgType, mOwner.CharacterInfo.CharacterElement, true, true);
+				Damage _damage = new Damage(_dmg, Damage.eDamageType.EDT_Normal, mOwner.CharacterInfo.CharacterElement, true, true);
                 mTarget.ApplyDamage(_damage);
                 HitCounter++;
             }

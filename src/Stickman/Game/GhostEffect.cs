@@ -45,14 +45,14 @@ namespace Stickman.Game
                 return;
 
             // The prefab is loaded on every spawn to find its pool.
-            GhostEffect spoof = ObjectPool
+            GhostEffect effect = ObjectPool
                 .GetPool(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Effect/Goku/Effect/GHOST_PREFAB.prefab").GetComponent<PooledObject>())
                 .GetObject() as GhostEffect;
 
-            spoof.mRenderer.sprite = _sprite;
-            spoof.mRenderer.color = new Color(1f, 1f, 1f, 0.5f);
-            spoof.transform.position = pos;
-            spoof.OnStart();
+            effect.mRenderer.sprite = _sprite;
+            effect.mRenderer.color = new Color(1f, 1f, 1f, 0.5f);
+            effect.transform.position = pos;
+            effect.OnStart();
         }
     }
 }

@@ -45,8 +45,7 @@ namespace Stickman.Game
             //mid
             MidPoint.position = StartPoint.position + new Vector3(mStartSprWidth, 0f, 0f);
             //end
-            var newPos = StartPoint.position + StartPoint.right * (mStartSprWidth + mEndSprWidth);
-            EndPoint.position = newPos;
+            EndPoint.position = StartPoint.position + StartPoint.right * (mStartSprWidth + mEndSprWidth);
             // The end cap always travels to x 20 at the target's height, whatever the target's x,
             // at 75 units per second.
             Vector3[] path = { EndPoint.position, new Vector3(20, mTargetPos.y, mTargetPos.z)};
@@ -56,11 +55,11 @@ namespace Stickman.Game
 
         private void Update()
         {
-            var randamScale = MidPoint.localScale;
+            var midScale = MidPoint.localScale;
             // Middle scale equals the gap between the caps over the middle sprite width, clamped
             // at 0 so it never flips when the caps overlap.
-            randamScale.x = Mathf.Max(0f, (EndPoint.transform.localPosition.x - StartPoint.transform.localPosition.x - mStartSprWidth - mEndSprWidth) / mMidSprWidth);
-            MidPoint.localScale = randamScale;
+            midScale.x = Mathf.Max(0f, (EndPoint.transform.localPosition.x - StartPoint.transform.localPosition.x - mStartSprWidth - mEndSprWidth) / mMidSprWidth);
+            MidPoint.localScale = midScale;
         }
 
         protected void OnHitTarget()

@@ -25,22 +25,22 @@ namespace Stickman.Game
         public static void CreateNormalHitEffect(Vector3 pos)
         {
             // Each call loads the prefab to find its pool.
-            var spoof = ObjectPool
+            var effect = ObjectPool
                 .GetPool(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Effect/Goku/Effect/HIT_RED.prefab").GetComponent<PooledObject>())
                 .GetObject() as PoolEffect;
 
-            spoof.transform.position = pos;
-            spoof.OnStart();
+            effect.transform.position = pos;
+            effect.OnStart();
         }
 
         public static void CreateCriticalHitEffect(Vector3 pos)
         {
-            var spoof = ObjectPool
+            var effect = ObjectPool
                 .GetPool(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Effect/Goku/Effect/HIT_WHITE.prefab").GetComponent<PooledObject>())
                 .GetObject() as PoolEffect;
 
-            spoof.transform.position = pos;
-            spoof.OnStart();
+            effect.transform.position = pos;
+            effect.OnStart();
         }
     }
 }

@@ -11,8 +11,7 @@ namespace Stickman.Game
 		{
 			// Placed 1 to 2 units above the target and slightly toward the camera on z, then
 			// removed after two seconds.
-			Vector3 pos = mTargetPos + new Vector3(0f, Random.Range(1f,2f), -0.1f);
-			transform.position = pos;
+			transform.position = mTargetPos + new Vector3(0f, Random.Range(1f,2f), -0.1f);
 			DealDamage();
 			GameObject.Destroy(gameObject, 2f);
 		}
