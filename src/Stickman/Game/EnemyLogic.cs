@@ -110,8 +110,6 @@ namespace Stickman.Game
 
                 if (StagesManager.instance.GetCurrentLevel() == 4 && !TutorialManager.instance.IsCompleteTutorial(3) && !TutorialManager.instance.OnTutorial)
                 {
-                    var _epsOnCompleteTutorial = new System.Action[] { delegate { WavesManager.instance.ForceEndWave(); StagesManager.instance.SpawnNextWave(); StagesManager.instance.ForceCallOnWaveInfoChange(); }, null, null };
-
                     TutorialManager.instance.TriggerTutorial(3, delegate
                     {
                         var _hero1Logic = HeroesManager.instance.GetHero(0);

@@ -27,12 +27,12 @@ namespace Stickman.Game
                 SkillEffectStat st = new SkillEffectStat();
                 st.ClassName = e.Name;
                 st.Damage = e.Percentage;
-                var model = Singleton<HeroesManager>.instance.GetHero(character.HeroID);
+                var heroLogic = Singleton<HeroesManager>.instance.GetHero(character.HeroID);
 
                 // The effect name must match a class in Stickman.Game.SkillEffect; otherwise
                 // GetType returns null.
-                ISkillEffect se = model.gameObject.AddComponent(System.Type.GetType("Stickman.Game.SkillEffect." + st.ClassName)) as ISkillEffect;
-                se.Init(model, st);
+                ISkillEffect se = heroLogic.gameObject.AddComponent(System.Type.GetType("Stickman.Game.SkillEffect." + st.ClassName)) as ISkillEffect;
+                se.Init(heroLogic, st);
 
                 mEffects.Add(se);
             }

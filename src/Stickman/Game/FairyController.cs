@@ -129,7 +129,7 @@ namespace Stickman.Game
             bool bHaveAd = false;
 
             int rd = Random.Range(0, 100);
-            PassiveSkill bookExp = null;
+            PassiveSkill speedBuffSkill = null;
             // The bonus is a percentage that starts at 100, e.g. a booster of 20 and a chapter
             // bonus of 10 give 130, scaling rewards by 1.3.
             int bonus = 100 + BoosterUpgradeTemplate.GetBoosterFairyBonus(SingletonMono<GameDataManager>.instance.GetBoosterFairyLevel()) + ChapterFairyBonusValue;
@@ -140,9 +140,6 @@ namespace Stickman.Game
                 //gold
                 mRewardName = "Bag of Golds";
                 mRewardIcon = ResourceManager.Load<Sprite>(string.Empty);
-
-                Vector3 goldPos = transform.position;
-                goldPos.z = -1.0f;
 
                 // Gold is EnemyGold times 50 for rd below 35, 80 for rd 35 to 59, and 120 for rd
                 // 60 to 77.
@@ -163,7 +160,7 @@ namespace Stickman.Game
                 }
                 if(bonus > 100)
                 {
-                    goldCount *= ((float)bonus / 100.0f);
+                    goldCount *= (bonus / 100.0f);
                 }
 
                 // Half the time, when a video can be played, the gold goes into an ad offer
@@ -185,9 +182,6 @@ namespace Stickman.Game
             else if (rd < 80)
             {
                 //gem
-                Vector3 gemPos = transform.position;
-                gemPos.z = -1.0f;
-
                 // The int overload of Random.Range excludes its upper bound, so this gives 1 to 5
                 // gems before the bonus.
                 float gemCount = Random.Range(1, 6);
@@ -222,15 +216,15 @@ namespace Stickman.Game
                 skill.Init(skillStat, Singleton<HeroesManager>.instance.GetLeaderHero());
                 skill.ActiveSkill();
 
-                bookExp = skill;
+                speedBuffSkill = skill;
                 mRewardText = ("+" + effStat.Damage + "% SPD in ");
                 mRewardIcon = null;
             }
 
-            // Only the speed buff sets bookExp, so only that reward shows the HUD buff indicator.
-            if (!bHaveAd && bookExp != null)
+            // Only the speed buff sets speedBuffSkill, so only that reward shows the HUD buff indicator.
+            if (!bHaveAd && speedBuffSkill != null)
             {
-                BattleHUD_BottomLeft.ActiveFairyBuff(mRewardText, bookExp);
+                BattleHUD_BottomLeft.ActiveFairyBuff(mRewardText, speedBuffSkill);
             }
             
             // A one-second delay lets the half-second move to the end point finish first.

@@ -112,7 +112,7 @@ namespace Stickman.Game
 			List<CharacterLogic>	targets = new List<CharacterLogic>();
 			// NumTarget -2 means no targets from the friend or enemy sides, but the ETS_ITSELF
 			// flag below still adds the owner.
-			if (((int)mStat.TargetSide & (int)eTargetSide.ETS_FRIEND) != 0 && mStat.NumTarget != -2)
+			if ((mStat.TargetSide & eTargetSide.ETS_FRIEND) != 0 && mStat.NumTarget != -2)
 			{
 				foreach (var hero in HeroesManager.instance.Heroes)
 				{
@@ -120,7 +120,7 @@ namespace Stickman.Game
 				}
 			}
 
-			if (((int)mStat.TargetSide & (int)eTargetSide.ETS_ENEMY) != 0 && mStat.NumTarget != -2)
+			if ((mStat.TargetSide & eTargetSide.ETS_ENEMY) != 0 && mStat.NumTarget != -2)
 			{
 				// -1 takes every enemy in the current wave and 1 takes only the owner's attack
 				// target. Any other count adds no enemies.
@@ -138,7 +138,7 @@ namespace Stickman.Game
 				}
 			}
 
-			if (((int)mStat.TargetSide & (int)eTargetSide.ETS_ITSELF) != 0)
+			if ((mStat.TargetSide & eTargetSide.ETS_ITSELF) != 0)
 			{
 				targets.Add(mOwner);
 			}
@@ -171,8 +171,7 @@ namespace Stickman.Game
 					{
 						bulletSpawnPos = new Vector3(mStat.BulletSpawnPosEx.X, mStat.BulletSpawnPosEx.Y, mStat.BulletSpawnPosEx.Z);
 					}
-					GameObject obj = GameObject.Instantiate(ResourceManager.Load<GameObject>(path), mOwner.transform.position + bulletSpawnPos, Quaternion.identity);
-					Bullet bullet = obj.GetComponent<Bullet>();
+					Bullet bullet = GameObject.Instantiate(ResourceManager.Load<GameObject>(path), mOwner.transform.position + bulletSpawnPos, Quaternion.identity).GetComponent<Bullet>();
 					// With no targets collected, the bullet is initialised by position and side,
 					// not by a target list.
 					if (targets.Count > 0)
