@@ -210,9 +210,9 @@ namespace Stickman.UI
 		{
 			if (SingletonMono<GameDataManager>.instance.GetDailyFreeChest() == 0 && SingletonMono<TimeServer>.instance.IsServerTime)
 			{
-				double num = (DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha, CultureInfo.InvariantCulture) - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
+				double secondsLeft = (DateTime.Parse(SingletonMono<GameDataManager>.instance.NextFreeGacha, CultureInfo.InvariantCulture) - SingletonMono<TimeServer>.instance.CurrentDateTime).TotalSeconds;
 				FreeCountdownText.gameObject.SetActive(true);
-				FreeCountdownText.Parse(Mathf.FloorToInt((float)(num / 3600.0)), Mathf.FloorToInt((float)(num % 3600.0) / 60f), Mathf.CeilToInt((float)(num % 60.0)));
+				FreeCountdownText.Parse(Mathf.FloorToInt((float)(secondsLeft / 3600.0)), Mathf.FloorToInt((float)(secondsLeft % 3600.0) / 60f), Mathf.CeilToInt((float)(secondsLeft % 60.0)));
 			}
 			else
 			{
@@ -227,7 +227,7 @@ namespace Stickman.UI
 
 		private void UpdateUI()
 		{
-			BigInteger bigInteger = SingletonMono<GameDataManager>.instance.GetCurrentDiamond();
+			BigInteger diamond = SingletonMono<GameDataManager>.instance.GetCurrentDiamond();
 			for (int i = 0; i < BuyButton.Length; i++)
 			{
 				int freeChest = SingletonMono<GameDataManager>.instance.GetFreeChest(i);
@@ -235,9 +235,9 @@ namespace Stickman.UI
 				{
 					if (i != 0)
 					{
-						bool flag = bigInteger >= ChestPrices[i];
-						BuyButton[i].image.material = (flag ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial);
-						BuyButton[i].interactable = flag;
+						bool canAfford = diamond >= ChestPrices[i];
+						BuyButton[i].image.material = (canAfford ? null : SingletonMono<UIGlobalInfo>.instance.GreyMaterial);
+						BuyButton[i].interactable = canAfford;
 					}
 					BuyButton[i].gameObject.SetActive(true);
 					FreeButton[i].gameObject.SetActive(false);
@@ -253,52 +253,50 @@ namespace Stickman.UI
 
 		public static void OpenChest(int chestType, bool mapReward = false)
 		{
-			int num = ChestItemNum[chestType];
-			bool flag = (SingletonMono<InventoryManager>.instance.GetHeroEquipments(0).Count + SingletonMono<InventoryManager>.instance.GetHeroEquipments(1).Count) <= 0;
-			int[] array = new int[4];
-			int num2 = 0;
+			int itemCount = ChestItemNum[chestType];
+			bool noEquipmentYet = (SingletonMono<InventoryManager>.instance.GetHeroEquipments(0).Count + SingletonMono<InventoryManager>.instance.GetHeroEquipments(1).Count) <= 0;
+			int[] guaranteedLeft = new int[4];
 			for (int i = 0; i < GuaranteedEquipments[chestType].Length; i++)
 			{
-				array[i] = GuaranteedEquipments[chestType][i];
-				num2 += GuaranteedEquipments[chestType][i];
+				guaranteedLeft[i] = GuaranteedEquipments[chestType][i];
 			}
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < itemCount; j++)
 			{
 				GachaType type = GachaType.Gold;
-				int num3 = UnityEngine.Random.Range(0, 100);
+				int roll = UnityEngine.Random.Range(0, 100);
 				for (int k = 0; k < GachaTypePercent[chestType].Length; k++)
 				{
-					if (flag)
+					if (noEquipmentYet)
 					{
 						type = GachaType.Equipment;
-						flag = false;
+						noEquipmentYet = false;
 						break;
 					}
-					if (num3 < GachaTypePercent[chestType][k])
+					if (roll < GachaTypePercent[chestType][k])
 					{
 						type = (GachaType)k;
 						break;
 					}
-					num3 -= GachaTypePercent[chestType][k];
+					roll -= GachaTypePercent[chestType][k];
 				}
 				mRewardList.Add(GenerateItem(type, chestType));
 				if (type == GachaType.Equipment)
 				{
-					array[(int)mRewardList[j].Rariry]--;
+					guaranteedLeft[(int)mRewardList[j].Rariry]--;
 				}
 			}
-			for (int l = 0; l < array.Length; l++)
+			for (int l = 0; l < guaranteedLeft.Length; l++)
 			{
-				if (array[l] > 0)
+				if (guaranteedLeft[l] > 0)
 				{
-					for (int m = 0; m < array[l]; m++)
+					for (int m = 0; m < guaranteedLeft[l]; m++)
 					{
-						int num4 = mRewardList.FindIndex((GachaItem x) => x.Type != GachaType.Equipment);
-						if (num4 < 0)
+						int replaceIndex = mRewardList.FindIndex((GachaItem x) => x.Type != GachaType.Equipment);
+						if (replaceIndex < 0)
 						{
 							continue;
 						}
-						mRewardList.RemoveAt(num4);
+						mRewardList.RemoveAt(replaceIndex);
 						mRewardList.Add(GenerateEquipment((GachaRarity)l));
 					}
 				}
@@ -382,28 +380,28 @@ namespace Stickman.UI
 
 		private static GachaRarity RandomRariryEquipment(int chestType)
 		{
-			int num = UnityEngine.Random.Range(0, 1000);
+			int roll = UnityEngine.Random.Range(0, 1000);
 			for (int i = 0; i < GachaEquipmentRarityPercent[chestType].Length; i++)
 			{
-				if (num < GachaEquipmentRarityPercent[chestType][i])
+				if (roll < GachaEquipmentRarityPercent[chestType][i])
 				{
 					return (GachaRarity)i;
 				}
-				num -= GachaEquipmentRarityPercent[chestType][i];
+				roll -= GachaEquipmentRarityPercent[chestType][i];
 			}
 			return GachaRarity.Normal;
 		}
 
 		private static GachaType GenerateItemType(int chestType)
 		{
-			int num = UnityEngine.Random.Range(0, 100);
+			int roll = UnityEngine.Random.Range(0, 100);
 			for (int i = 0; i < 4; i++)
 			{
-				if (num < GachaTypePercent[chestType][i])
+				if (roll < GachaTypePercent[chestType][i])
 				{
 					return (GachaType)i;
 				}
-				num -= GachaTypePercent[chestType][i];
+				roll -= GachaTypePercent[chestType][i];
 			}
 			return GachaType.Gold;
 		}
