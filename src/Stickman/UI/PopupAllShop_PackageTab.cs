@@ -119,13 +119,13 @@ namespace Stickman.UI
 
 		private void UpdateUI()
 		{
-			int num = 0;
+			int shownCount = 0;
 			for (int i = 0; i < ItemPack.Length; i++)
 			{
 				ItemPack[i].gameObject.SetActive(SingletonMono<GameDataManager>.instance.IsBundleAvaialbe(ItemPack[i].IAPPackName));
 				if (ItemPack[i].gameObject.activeSelf)
 				{
-					num++;
+					shownCount++;
 				}
 			}
 			for (int j = 0; j < BoosterItem.Length; j++)
@@ -133,19 +133,19 @@ namespace Stickman.UI
 				BoosterItem[j].UpdateUI();
 				if (BoosterItem[j].gameObject.activeSelf)
 				{
-					num++;
+					shownCount++;
 				}
 			}
-			HorizontalLayoutGroup component = ScrollContent.GetComponent<HorizontalLayoutGroup>();
-			float num2 = (float)component.padding.left + (float)component.padding.right + (float)num * mItemWidth + (float)(num - 1) * component.spacing;
-			if (mBeginSize < num2)
+			HorizontalLayoutGroup layout = ScrollContent.GetComponent<HorizontalLayoutGroup>();
+			float contentWidth = layout.padding.left + layout.padding.right + shownCount * mItemWidth + (shownCount - 1) * layout.spacing;
+			if (mBeginSize < contentWidth)
 			{
-				component.childAlignment = TextAnchor.MiddleLeft;
-				ScrollContent.sizeDelta = new Vector2(num2, ScrollContent.sizeDelta.y);
+				layout.childAlignment = TextAnchor.MiddleLeft;
+				ScrollContent.sizeDelta = new Vector2(contentWidth, ScrollContent.sizeDelta.y);
 			}
 			else
 			{
-				component.childAlignment = TextAnchor.MiddleCenter;
+				layout.childAlignment = TextAnchor.MiddleCenter;
 				ScrollContent.sizeDelta = new Vector2(0f, ScrollContent.sizeDelta.y);
 			}
 		}

@@ -110,15 +110,15 @@ namespace Stickman.UI
 				{
 				case eItemType.Hero:
 				{
-					int num = mItemData[j].iValue % 10;
-					int num2 = mItemData[j].iValue / 10;
-					Stickman.Game.CharacterInfo configHero = Singleton<ConfigManager>.instance.mConfigHeroes.GetConfigHero(num);
+					int heroId = mItemData[j].iValue % 10;
+					int evolutionLevel = mItemData[j].iValue / 10;
+					Stickman.Game.CharacterInfo configHero = Singleton<ConfigManager>.instance.mConfigHeroes.GetConfigHero(heroId);
 					popupBundleInfo_Item.AmountText.text = configHero.Name;
 					for (int k = 0; k < popupBundleInfo_Item.EvolStar.Length; k++)
 					{
-						popupBundleInfo_Item.EvolStar[k].material = ((num2 < k) ? SingletonMono<UIGlobalInfo>.instance.GreyMaterial : null);
+						popupBundleInfo_Item.EvolStar[k].material = ((evolutionLevel < k) ? SingletonMono<UIGlobalInfo>.instance.GreyMaterial : null);
 					}
-					UIGlobalInfo.UpdateUIHeroAnimation(popupBundleInfo_Item.HeroAnimation, configHero.Name, num2);
+					UIGlobalInfo.UpdateUIHeroAnimation(popupBundleInfo_Item.HeroAnimation, configHero.Name, evolutionLevel);
 					break;
 				}
 				case eItemType.AutoPermanent:
