@@ -215,7 +215,7 @@ namespace Stickman.UI
 
                 // Distance to scroll: whole turns minus the slot offset from the last result to
                 // the new one. With 6 slots, last 4 and next 1 gives (1-4+6)%6 = 3 items fewer.
-                float n = UnityEngine.Random.Range(Scroll_Min, Scroll_Max) * mTotalLengthY - ((mNextRewardIndex[i] - mLastRewardIndex[i] + mRewardList.Length) % mRewardList.Length) * mObjectHeight;
+                float scrollDistance = UnityEngine.Random.Range(Scroll_Min, Scroll_Max) * mTotalLengthY - ((mNextRewardIndex[i] - mLastRewardIndex[i] + mRewardList.Length) % mRewardList.Length) * mObjectHeight;
 
                 int index = i * 2;
 
@@ -229,8 +229,8 @@ namespace Stickman.UI
 
                 float[] destPos = new float[2]
                 {
-                    ScrollObject[index].localPosition.y - n,
-                    ScrollObject[index + 1].localPosition.y - n
+                    ScrollObject[index].localPosition.y - scrollDistance,
+                    ScrollObject[index + 1].localPosition.y - scrollDistance
                 };
 
                 DOTween.To(() => originPos[0], (x) =>
@@ -456,10 +456,10 @@ namespace Stickman.UI
             switch (type)
             {
                 case eCasinoReward.GOLD:
-                    GameDataManager.instance.EarnReward("gold_multiplier", (BigInteger)multiplier);
+                    GameDataManager.instance.EarnReward("gold_multiplier", multiplier);
                     break;
                 case eCasinoReward.DIAMOND:
-                    GameDataManager.instance.EarnReward("gem", (BigInteger)multiplier);
+                    GameDataManager.instance.EarnReward("gem", multiplier);
                     break;
                 case eCasinoReward.EQUIP:
                     InventoryManager.instance.AddEquipment(mRandomEquip);

@@ -84,7 +84,7 @@ namespace Stickman.UI
             EquipStatusText.ChangeText(isEquiped ? "TXT_UNEQUIP" : "TXT_EQUIP");
 
             //enemy gold x multiplier by effect count
-            SellPrice.text = (Singleton<StagesManager>.instance.EnemyGold * (BigInteger)GameDefaultConfig.SELL_MULTIPLIER[(int)mItem.Effects.Count - 1]).ToShortDisplayString();
+            SellPrice.text = (Singleton<StagesManager>.instance.EnemyGold * GameDefaultConfig.SELL_MULTIPLIER[mItem.Effects.Count - 1]).ToShortDisplayString();
         }
 
         private void SellItem(bool result)
@@ -92,7 +92,7 @@ namespace Stickman.UI
             if (result)
             {
 
-                SingletonMono<GameDataManager>.instance.AddGold(Singleton<StagesManager>.instance.EnemyGold * (BigInteger)GameDefaultConfig.SELL_MULTIPLIER[(int)mItem.Effects.Count - 1]);
+                SingletonMono<GameDataManager>.instance.AddGold(Singleton<StagesManager>.instance.EnemyGold * GameDefaultConfig.SELL_MULTIPLIER[mItem.Effects.Count - 1]);
 
                 SingletonMono<InventoryManager>.instance.DiscardItem(mItem);
                 OnButtonClose();

@@ -43,7 +43,6 @@ namespace Stickman.UI
         public static void Open(List<PopupAllShop_GachaTab.GachaItem> itemList)
         {
             var popup = SingletonMono<PopUpManager>.instance.PushPopup("PopupOpenChest") as PopupOpenChest;
-            popup.ShowGachaRewards(itemList);
             SingletonMono<PopUpManager>.instance.StartCoroutine(popup.ShowGachaRewards(new List<PopupAllShop_GachaTab.GachaItem>(itemList.ToArray())));
         }
 
@@ -63,22 +62,22 @@ namespace Stickman.UI
                 {
                     case PopupAllShop_GachaTab.GachaType.Gold:
                         SingletonMono<GameDataManager>.instance.AddGold((BigInteger)item.Data);
-                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Gold, item.Rariry, SingletonMono<LocalizationManager>.instance.GetLocalizedValue("TXT_BAG_OF_GOLD"), (BigInteger)(item.Data as BigInteger).ToFloat(), null);
+                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Gold, item.Rariry, SingletonMono<LocalizationManager>.instance.GetLocalizedValue("TXT_BAG_OF_GOLD"), (item.Data as BigInteger).ToFloat(), null);
                         break;
                     case PopupAllShop_GachaTab.GachaType.Piece:
                         var heroLogic = Singleton<HeroesManager>.instance.GetCreatedHero((int)item.Data);
                         heroLogic.GainRelic(PopupAllShop_GachaTab.GachaPieceNum[(int)item.Rariry]);
                         HeroLogic h = Singleton<HeroesManager>.instance.GetHero((int)item.Data);
-                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Piece, item.Rariry, string.Format("{0} {1}", h.CharacterInfo.Name, "Fragment"), (BigInteger)1, h.CharacterInfo.HeroAvatarPath + "0_Round.png");
+                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Piece, item.Rariry, string.Format("{0} {1}", h.CharacterInfo.Name, "Fragment"), 1, h.CharacterInfo.HeroAvatarPath + "0_Round.png");
                         break;
                     case PopupAllShop_GachaTab.GachaType.Equipment:
                         SingletonMono<InventoryManager>.instance.AddEquipment((EquipmentData)item.Data);
                         EquipmentTemplate data = Singleton<ConfigManager>.instance.mConfigEquipmentTemplate.GetConfig((item.Data as EquipmentData).TemplateId);
-                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Equipment, item.Rariry, data.Description, (BigInteger)1, data.ImagePath);
+                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.Equipment, item.Rariry, data.Description, 1, data.ImagePath);
                         break;
                     case PopupAllShop_GachaTab.GachaType.IntanstKill:
                         SingletonMono<GameDataManager>.instance.AddDiamondSkill_InstantKill(1);
-                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.IntanstKill, item.Rariry, "Instanst Kill", (BigInteger)1, null);
+                        GenerateRewardUI(PopupAllShop_GachaTab.GachaType.IntanstKill, item.Rariry, "Instanst Kill", 1, null);
                         break;
                 }
 
