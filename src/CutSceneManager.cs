@@ -154,7 +154,7 @@ public class CutSceneManager : SingletonMono<CutSceneManager>
             callback();
     }
 
-    public void ForceStopCoroutine(object XXX)
+    public void ForceStopCoroutine(object routine)
     {
     }
 }

@@ -10,7 +10,6 @@ public class MapColorChange : MonoBehaviour {
         // Out of range ids are ignored. Negative ids are not checked.
         if (id >= SpriteData.Length)
             return;
-        int chooseId = id;
-        MapImage.sprite = SpriteData[chooseId];
+        MapImage.sprite = SpriteData[id];
     }
 }

@@ -28,15 +28,15 @@ namespace Stickman.UI
             {
                 // Copy of the loop index so each claim handler captures its own id instead of the
                 // final loop value.
-                int tmp = i;
+                int index = i;
                 mUIAchievements.Add(Instantiate(AchievementItemPrefab, Content).GetComponent<PopupAchievement_Item>());
 
                 mUIAchievements[i].ClaimButton.onClick.AddListener(() =>
                 {
                     // Only the claimed row is refreshed after a claim, since a claim changes just
                     // that achievement's level.
-                    Singleton<AchievementManager>.instance.ClaimAchievementReward(tmp);
-                    UpdateAchievementUISlot(tmp);
+                    Singleton<AchievementManager>.instance.ClaimAchievementReward(index);
+                    UpdateAchievementUISlot(index);
                 });
             }
 
