@@ -26,7 +26,7 @@ namespace Stickman
 		private int mMaxPercent = 100;
 		private int mCurrentPercent;
 		WaitForEndOfFrame waitTime = new WaitForEndOfFrame();
-		private bool sHardCodeLoad = true;
+		private bool mWarmUpPopups = true;
 		private float mLoadingTime;
 
 		private string[] mLoadFull;
@@ -162,10 +162,10 @@ namespace Stickman
 			// The battle scene loads only once. Later loading passes reuse it.
 			if (!SceneManager.GetSceneByBuildIndex(1).isLoaded)
 			{
-				AsyncOperation asyn = SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
-				asyn.allowSceneActivation = true;
+				AsyncOperation sceneLoad = SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
+				sceneLoad.allowSceneActivation = true;
 
-				while (!asyn.isDone)
+				while (!sceneLoad.isDone)
 				{
 					yield return waitTime;
 				}
@@ -208,9 +208,9 @@ namespace Stickman
 			}
 
 			// The popups are opened and closed only on the first pass, to warm them up.
-			if(sHardCodeLoad)
+			if(mWarmUpPopups)
 			{
-				sHardCodeLoad = false;
+				mWarmUpPopups = false;
 				GameObject temp = PopUpManager.instance.PushPopup("PopupHeroInfo", null).gameObject;
 				yield return waitTime;
 				PopUpManager.instance.PopPopup(false);

@@ -55,31 +55,31 @@ namespace Stickman.Item
                 return;
 
             mEffectsValue = new ItemEffectData[Effects.Count];
-            EquipmentEffectTemplate[] beautyDesign = Singleton<ConfigManager>.instance.mConfigEquipmentTemplate.GetConfig(TemplateId).Effects;
+            EquipmentEffectTemplate[] effectTemplates = Singleton<ConfigManager>.instance.mConfigEquipmentTemplate.GetConfig(TemplateId).Effects;
             for (int i = 0; i < mEffectsValue.Length; i++)
             {
                 mEffectsValue[i] = new ItemEffectData();
                 mEffectsValue[i].Name = Effects[i].Name;
-                for (int j = 0; j < beautyDesign.Length; j++)
+                for (int j = 0; j < effectTemplates.Length; j++)
                 {
-                    if (Effects[i].Name == beautyDesign[j].Name)
+                    if (Effects[i].Name == effectTemplates[j].Name)
                     {
-                        if (beautyDesign[j].Amount != null)
+                        if (effectTemplates[j].Amount != null)
                         {
                             // Maps a roll linearly into the [min, max] range, e.g. range 10 to 30
                             // with roll 5000 gives 20.
-                            mEffectsValue[i].Amount = beautyDesign[j].Amount[0] + Mathf.RoundToInt(((float)beautyDesign[j].Amount[1] - (float)beautyDesign[j].Amount[0]) * Effects[i].Amount / 10000f);
+                            mEffectsValue[i].Amount = effectTemplates[j].Amount[0] + Mathf.RoundToInt(((float)effectTemplates[j].Amount[1] - (float)effectTemplates[j].Amount[0]) * Effects[i].Amount / 10000f);
                         }
-                        if (beautyDesign[j].Percentage != null)
+                        if (effectTemplates[j].Percentage != null)
                         {
-                            mEffectsValue[i].Percentage = beautyDesign[j].Percentage[0] + Mathf.RoundToInt(((float)beautyDesign[j].Percentage[1] - (float)beautyDesign[j].Percentage[0]) * Effects[i].Percentage / 10000f);
+                            mEffectsValue[i].Percentage = effectTemplates[j].Percentage[0] + Mathf.RoundToInt(((float)effectTemplates[j].Percentage[1] - (float)effectTemplates[j].Percentage[0]) * Effects[i].Percentage / 10000f);
                             // Rounds the percentage down to a multiple of Beauty, e.g. 27 with
                             // Beauty 5 gives 25; a Beauty of 0 throws.
-                            mEffectsValue[i].Percentage -= mEffectsValue[i].Percentage % beautyDesign[j].Beauty;
+                            mEffectsValue[i].Percentage -= mEffectsValue[i].Percentage % effectTemplates[j].Beauty;
                         }
-                        if (beautyDesign[j].Duration != null)
+                        if (effectTemplates[j].Duration != null)
                         {
-                            mEffectsValue[i].Duration = beautyDesign[j].Duration[0] + Mathf.RoundToInt((beautyDesign[j].Duration[1] - beautyDesign[j].Duration[0]) * Effects[i].Duration / 10000f);
+                            mEffectsValue[i].Duration = effectTemplates[j].Duration[0] + Mathf.RoundToInt((effectTemplates[j].Duration[1] - effectTemplates[j].Duration[0]) * Effects[i].Duration / 10000f);
                         }
                         break;
                     }

@@ -42,7 +42,7 @@ namespace Stickman.Manager
         private GameData mData;
         private bool mInited;
 
-        private const int InitialD = 0;
+        private const int InitialDiamonds = 0;
         private bool mSaveInInterrupt;
         private string mDiamondSkillText;
 
@@ -513,7 +513,7 @@ namespace Stickman.Manager
 
         /// <summary>
         /// An empty string or a payload that cannot be parsed both fall back to a new GameData
-        /// starting with InitialD diamonds. A negative diamond count from a save is clamped to 0.
+        /// starting with InitialDiamonds. A negative diamond count from a save is clamped to 0.
         /// </summary>
         public void SetData(string data)
         {
@@ -536,7 +536,7 @@ namespace Stickman.Manager
             if (mData == null)
             {
                 mData = new GameData();
-                mData.Diamond = InitialD;
+                mData.Diamond = InitialDiamonds;
             }
 
             if (mData.Diamond < 0)

@@ -41,12 +41,12 @@ namespace Stickman.Manager
         /// <summary>
         /// Items per hero, indexed by hero id, kept sorted for the UI; filled by SetData.
         /// </summary>
-        List<List<EquipmentData>> mTempList = new List<List<EquipmentData>>();
+        List<List<EquipmentData>> mHeroEquipments = new List<List<EquipmentData>>();
         void SortEquipmentList(int heroId)
         {
             // Unviewed items come first because false sorts before true, then items with more
             // effects.
-            mTempList[heroId].Sort((x, y) =>
+            mHeroEquipments[heroId].Sort((x, y) =>
             {
                 int isViewed = x.IsViewed.CompareTo(y.IsViewed);
                 if (isViewed == 0)
@@ -62,7 +62,7 @@ namespace Stickman.Manager
 
         public List<EquipmentData> GetHeroEquipments(int heroId)
         {
-            return mTempList[heroId];
+            return mHeroEquipments[heroId];
         }
 
         public EquipmentData GetEquipemt(int itemId)
@@ -80,7 +80,7 @@ namespace Stickman.Manager
             }
 
             // Added to the owning hero's list, which is sorted again right after.
-            mTempList[item.CharacterRequirement[0]].Insert(0, item);
+            mHeroEquipments[item.CharacterRequirement[0]].Insert(0, item);
             SortEquipmentList(item.CharacterRequirement[0]);
             mData.Equipments[item.ItemId] = item;
 
@@ -95,7 +95,7 @@ namespace Stickman.Manager
 
         public bool IsHeroHasNewItem(int heroId)
         {
-            foreach (EquipmentData item in mTempList[heroId])
+            foreach (EquipmentData item in mHeroEquipments[heroId])
             {
                 if (item.CharacterRequirement[0] != heroId)
                 {
@@ -120,7 +120,7 @@ namespace Stickman.Manager
                 stat.UnEquip(item.ItemId);
             }
 
-            mTempList[stat.HeroID].Remove(item);
+            mHeroEquipments[stat.HeroID].Remove(item);
             mData.Equipments.Remove(item.ItemId);
             SingletonMono<GameDataManager>.instance.TriggerSave();
 
@@ -161,16 +161,16 @@ namespace Stickman.Manager
             {
                 // The 1000 roll gives rarity 0 for values below 600 and rarity 1 for all the
                 // others.
-                int noChainsawRare = UnityEngine.Random.Range(0, 1000);
-                if (noChainsawRare < 600)
+                int rarityRoll = UnityEngine.Random.Range(0, 1000);
+                if (rarityRoll < 600)
                 {
                     itemRarity = 0;
                 }
-                else if (noChainsawRare < 1000)
+                else if (rarityRoll < 1000)
                 {
                     itemRarity = 1;
                 }
-                else if (noChainsawRare < 999)
+                else if (rarityRoll < 999)
                 {
                     itemRarity = 2;
                 }
@@ -180,7 +180,7 @@ namespace Stickman.Manager
                 }
             }
             // While the CS hero has no items, it always gets the generated one.
-            if (mTempList[(int)Common.HERO_TYPE.CS].Count <= 0)
+            if (mHeroEquipments[(int)Common.HERO_TYPE.CS].Count <= 0)
             {
                 forceHeroId = (int)Common.HERO_TYPE.CS;
             }
@@ -227,11 +227,11 @@ namespace Stickman.Manager
                 }
                 // The roll is 1 to total; walking down the remaining weights picks an effect with
                 // chance DropRate/total, e.g. weights 3 and 1 pick the first 75% of the time.
-                int tempDropRate = UnityEngine.Random.Range(0, totalDropRate) + 1;
+                int effectRoll = UnityEngine.Random.Range(0, totalDropRate) + 1;
                 for (int j = 0; j < avalibleEffects.Count; j++)
                 {
                     totalDropRate -= avalibleEffects[j].DropRate;
-                    if (tempDropRate > totalDropRate)
+                    if (effectRoll > totalDropRate)
                     {
                         ItemEffectData e = new ItemEffectData();
                         EquipmentEffectTemplate templateEffect = avalibleEffects[j];
@@ -286,24 +286,24 @@ namespace Stickman.Manager
                 mData.Equipments = new InventoryData.EquipmentsDictionary();
             }
             {
-                if (mTempList == null)
+                if (mHeroEquipments == null)
                 {
-                    mTempList = new List<List<EquipmentData>>();
+                    mHeroEquipments = new List<List<EquipmentData>>();
                 }
                 // A second load starts the per-hero lists afresh instead of adding to them.
-                mTempList.Clear();
+                mHeroEquipments.Clear();
 
                 int heroCount = Singleton<ConfigManager>.instance.mConfigHeroes.GetConfigHeroes().Count;
                 // One list per configured hero, so every item's CharacterRequirement[0] must be
                 // below the hero count.
                 for (int i = 0; i < heroCount; ++i)
                 {
-                    mTempList.Add(new List<EquipmentData>());
+                    mHeroEquipments.Add(new List<EquipmentData>());
                 }
 
                 foreach (EquipmentData item in mData.Equipments.Values)
                 {
-                    mTempList[item.CharacterRequirement[0]].Add(item);
+                    mHeroEquipments[item.CharacterRequirement[0]].Add(item);
                     // Rebuilds the effect values that are not saved with the item.
                     item.Refresh();
                 }

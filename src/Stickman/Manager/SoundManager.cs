@@ -24,9 +24,9 @@ namespace Stickman.Manager
 
             // Effects get their own AudioSource on a child object, so StopSFX never cuts the
             // music.
-            GameObject o = new GameObject();
-            o.transform.parent = transform;
-            mSFXHandler = o.AddComponent<AudioSource>();
+            GameObject sfxObject = new GameObject();
+            sfxObject.transform.parent = transform;
+            mSFXHandler = sfxObject.AddComponent<AudioSource>();
             mSFXHandler.loop = false;
             mSFXHandler.volume = 0.3f;
         }

@@ -227,13 +227,13 @@ namespace Stickman.Manager
 
             if (startLoading)
             {
-                List<string> bcludes = new List<string>();
-                bcludes.Add(GameDefaultConfig.AssetBundles_Common_Enemy);
+                List<string> unloadBundles = new List<string>();
+                unloadBundles.Add(GameDefaultConfig.AssetBundles_Common_Enemy);
                 for (int i = 0; i < mMapData.Data.Length; ++i)
                 {
-                    bcludes.Add(mMapData.Data[i].BundleName);
+                    unloadBundles.Add(mMapData.Data[i].BundleName);
                 }
-                SingletonMono<LoadingState>.instance.StartLoadingState(bcludes.ToArray(), null, childBundle);
+                SingletonMono<LoadingState>.instance.StartLoadingState(unloadBundles.ToArray(), null, childBundle);
             }
             else
             {

@@ -272,18 +272,18 @@ namespace Stickman.Manager
             }
         }
 
-        public void SpawnGoldRain(BigInteger totalGold, int X_NUM)
+        public void SpawnGoldRain(BigInteger totalGold, int coinCount)
         {
-            int number = X_NUM;
-            // The +1 means the total dropped is always at least totalGold. X_NUM must not be zero.
-            BigInteger eachGold = totalGold / number + 1;
+            // The +1 means the total dropped is always at least totalGold. coinCount must not be
+            // zero.
+            BigInteger eachGold = totalGold / coinCount + 1;
             float range = Camera.main.orthographicSize * 2;
             Vector3 goldPos = Vector3.zero;
-            for (int i = 0; i < number; i++)
+            for (int i = 0; i < coinCount; i++)
             {
-                // Coins are spaced evenly across the camera width in X_NUM + 1 gaps, with ±1
+                // Coins are spaced evenly across the camera width in coinCount + 1 gaps, with ±1
                 // jitter.
-                goldPos.x = -Camera.main.orthographicSize + range / (X_NUM + 1) * ((i % X_NUM) + 1) + Random.Range(-1f, 1f);
+                goldPos.x = -Camera.main.orthographicSize + range / (coinCount + 1) * ((i % coinCount) + 1) + Random.Range(-1f, 1f);
                 // The start height reuses the GoldEnemyRate constant (10) as a y offset.
                 goldPos.y = Random.Range(-1f, 1f) + GoldEnemyRate;
                 DropItemLogic.CreateDropItem(DropItemLogic.eItemType.Coin, eachGold, goldPos, DropItemLogic.eDirectionType.Point);
