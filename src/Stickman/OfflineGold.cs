@@ -155,12 +155,11 @@ namespace Stickman
 			{
 				if (OfflineGoldValue > 0)
 				{
-					var Ads_Position = TrackType.OFFLINE_GOLD.ToString();
 					var popup = PopupEnhanceRewardAds.Show(LocalizationManager.instance.GetLocalizedValue("TXT_OFFLINE_TITLE"),
 						LocalizationManager.instance.GetLocalizedValue("TXT_BAG_OF_GOLD"),
 						LocalizationManager.instance.GetLocalizedValue("TXT_OFFLINE_DES"), OfflineGoldValue,
 						OfflineGoldValue*2,
-						Ads_Position);
+						TrackType.OFFLINE_GOLD.ToString());
 
 					popup.OnPopupClose = () =>
 					{
@@ -209,9 +208,7 @@ namespace Stickman
             var config = ConfigManager.instance.mConfigLevelNormalMode.GetConfig(-1);
             // The modifier float keeps its fraction, and 1 is added so the result is never zero
             // when the expression gives zero.
-            var result = 1 + parser.EvaluateExpression(config.OFFLINE_GOLD).Value*(BigInteger)SingletonMono<OfflineGold>.instance.OfflineGoldModifier;
-
-            return result;
+            return 1 + parser.EvaluateExpression(config.OFFLINE_GOLD).Value*(BigInteger)SingletonMono<OfflineGold>.instance.OfflineGoldModifier;
         }
 
         #endregion

@@ -68,11 +68,11 @@ namespace Stickman.Item
                         {
                             // Maps a roll linearly into the [min, max] range, e.g. range 10 to 30
                             // with roll 5000 gives 20.
-                            mEffectsValue[i].Amount = effectTemplates[j].Amount[0] + Mathf.RoundToInt(((float)effectTemplates[j].Amount[1] - (float)effectTemplates[j].Amount[0]) * Effects[i].Amount / 10000f);
+                            mEffectsValue[i].Amount = effectTemplates[j].Amount[0] + Mathf.RoundToInt(((float)effectTemplates[j].Amount[1] - effectTemplates[j].Amount[0]) * Effects[i].Amount / 10000f);
                         }
                         if (effectTemplates[j].Percentage != null)
                         {
-                            mEffectsValue[i].Percentage = effectTemplates[j].Percentage[0] + Mathf.RoundToInt(((float)effectTemplates[j].Percentage[1] - (float)effectTemplates[j].Percentage[0]) * Effects[i].Percentage / 10000f);
+                            mEffectsValue[i].Percentage = effectTemplates[j].Percentage[0] + Mathf.RoundToInt(((float)effectTemplates[j].Percentage[1] - effectTemplates[j].Percentage[0]) * Effects[i].Percentage / 10000f);
                             // Rounds the percentage down to a multiple of Beauty, e.g. 27 with
                             // Beauty 5 gives 25; a Beauty of 0 throws.
                             mEffectsValue[i].Percentage -= mEffectsValue[i].Percentage % effectTemplates[j].Beauty;

@@ -166,7 +166,7 @@ namespace Stickman.Manager
             }
             else
             {
-                mData = (DailyRewardSaveData)UnityEngine.JsonUtility.FromJson<DailyRewardSaveData>(data);
+                mData = UnityEngine.JsonUtility.FromJson<DailyRewardSaveData>(data);
             }
         }
 

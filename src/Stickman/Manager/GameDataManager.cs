@@ -65,10 +65,9 @@ namespace Stickman.Manager
             // true when it is already true. Within the shown code it never ends up true outside
             // this line.
             mSaveInInterrupt = false;
-            var deltaTime = Time.deltaTime;
             // The autosave interval is counted in scaled frame time. TriggerSave resets the
             // counter to AUTO_SAVE, so saves land roughly every 300 seconds of running time.
-            mSaveTime -= deltaTime;
+            mSaveTime -= Time.deltaTime;
             if (mSaveTime < 0)
             {
                 TriggerSave();

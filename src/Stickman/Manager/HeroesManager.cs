@@ -309,7 +309,6 @@ namespace Stickman.Manager
                   + heroInfo.PrefabPath)).GetComponent<HeroLogic>();
                 instanceHero.HeroUISlot = uiSlot;
                 mNextHero2Unlock.Add(instanceHero);
-                string heroInfoKey = "HeroInfo_" + uiSlot;
                 
                 HeroStat stat = new HeroStat();
                 stat.HeroID = heroInfo.id;

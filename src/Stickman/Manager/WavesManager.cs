@@ -154,7 +154,7 @@ namespace Stickman.Manager
                 enemyToGen.CharacterElement = eCharacterElement.ECE_NONE;
             }
 
-            EnemyLogic enemy = GameObject.Instantiate(ResourceManager.Load<GameObject>(enemyToGen.PrefabPath) as GameObject).GetComponent<EnemyLogic>();
+            EnemyLogic enemy = GameObject.Instantiate(ResourceManager.Load<GameObject>(enemyToGen.PrefabPath)).GetComponent<EnemyLogic>();
             enemy.transform.position = getPos;
             // These stage stats overwrite the config object returned by GetConfig before Init.
             enemyToGen.Hp = hp;
