@@ -68,18 +68,18 @@ namespace Stickman.Item
                         {
                             // Maps a roll linearly into the [min, max] range, e.g. range 10 to 30
                             // with roll 5000 gives 20.
-                            mEffectsValue[i].Amount = effectTemplates[j].Amount[0] + Mathf.RoundToInt(((float)effectTemplates[j].Amount[1] - effectTemplates[j].Amount[0]) * Effects[i].Amount / 10000f);
+                            mEffectsValue[i].Amount = effectTemplates[j].Amount[0] + Mathf.RoundToInt(((float)effectTemplates[j].Amount[1] - effectTemplates[j].Amount[0]) * Effects[i].Amount / GameDefaultConfig.EquipmentRandomRange);
                         }
                         if (effectTemplates[j].Percentage != null)
                         {
-                            mEffectsValue[i].Percentage = effectTemplates[j].Percentage[0] + Mathf.RoundToInt(((float)effectTemplates[j].Percentage[1] - effectTemplates[j].Percentage[0]) * Effects[i].Percentage / 10000f);
+                            mEffectsValue[i].Percentage = effectTemplates[j].Percentage[0] + Mathf.RoundToInt(((float)effectTemplates[j].Percentage[1] - effectTemplates[j].Percentage[0]) * Effects[i].Percentage / GameDefaultConfig.EquipmentRandomRange);
                             // Rounds the percentage down to a multiple of Beauty, e.g. 27 with
                             // Beauty 5 gives 25; a Beauty of 0 throws.
                             mEffectsValue[i].Percentage -= mEffectsValue[i].Percentage % effectTemplates[j].Beauty;
                         }
                         if (effectTemplates[j].Duration != null)
                         {
-                            mEffectsValue[i].Duration = effectTemplates[j].Duration[0] + Mathf.RoundToInt((effectTemplates[j].Duration[1] - effectTemplates[j].Duration[0]) * Effects[i].Duration / 10000f);
+                            mEffectsValue[i].Duration = effectTemplates[j].Duration[0] + Mathf.RoundToInt((effectTemplates[j].Duration[1] - effectTemplates[j].Duration[0]) * Effects[i].Duration / GameDefaultConfig.EquipmentRandomRange);
                         }
                         break;
                     }

@@ -168,10 +168,10 @@ namespace Stickman.Manager
                     AFramework.SingletonMono<GameDataManager>.instance.AddDiamond((int)rewardamount);	// We are sure that the gem won't be more than 4 bytes
                     break;
                 case eAchievementRewardType.WoodenChest:
-                    AFramework.SingletonMono<GameDataManager>.instance.AddFreeChest(0, (int)rewardamount);
+                    AFramework.SingletonMono<GameDataManager>.instance.AddFreeChest((int)ChestId.Wooden, (int)rewardamount);
                     break;
                 case eAchievementRewardType.RareChest:
-                    AFramework.SingletonMono<GameDataManager>.instance.AddFreeChest(1, (int)rewardamount);
+                    AFramework.SingletonMono<GameDataManager>.instance.AddFreeChest((int)ChestId.Golden, (int)rewardamount);
                     break;
                 case eAchievementRewardType.CritDmgBuff:
                 case eAchievementRewardType.DamageBuff:

@@ -60,7 +60,7 @@ namespace Stickman.Manager
             mIsInited = true;
 
             // The popup is shown at startup only after tutorial 0 is complete.
-            if (HaveRewardToClaim() && AFramework.SingletonMono<TutorialManager>.instance.IsCompleteTutorial(0))
+            if (HaveRewardToClaim() && AFramework.SingletonMono<TutorialManager>.instance.IsCompleteTutorial((int)TutorialName.First))
                 AFramework.SingletonMono<PopUpManager>.instance.PushPopup("PopupDailyReward", null);
         }
 
@@ -134,13 +134,13 @@ namespace Stickman.Manager
                     SingletonMono<GameDataManager>.instance.AddGold(reward.Num * xReward);
                     break;
                 case eDailyRewardType.RareChest:
-                    SingletonMono<GameDataManager>.instance.AddFreeChest(1, (int)(reward.Num * xReward));
+                    SingletonMono<GameDataManager>.instance.AddFreeChest((int)ChestId.Golden, (int)(reward.Num * xReward));
                     break;
                 case eDailyRewardType.WoodenChest:
-                    SingletonMono<GameDataManager>.instance.AddFreeChest(0, (int)(reward.Num * xReward));
+                    SingletonMono<GameDataManager>.instance.AddFreeChest((int)ChestId.Wooden, (int)(reward.Num * xReward));
                     break;
                 case eDailyRewardType.LegendChest:
-                    SingletonMono<GameDataManager>.instance.AddFreeChest(2, (int)(reward.Num * xReward));
+                    SingletonMono<GameDataManager>.instance.AddFreeChest((int)ChestId.Legendary, (int)(reward.Num * xReward));
                     break;
                 case eDailyRewardType.RainGold:
                     SingletonMono<GameDataManager>.instance.AddDiamondSkill_GoldRain((int)(reward.Num * xReward));

@@ -111,7 +111,7 @@ namespace Stickman.Manager
                 if (mData.DailyFreeChest < 0)
                 {
                     mData.DailyFreeChest = 0;
-                    mData.NextFreeGacha = SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString(CultureInfo.InvariantCulture);
+                    mData.NextFreeGacha = SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(GameDefaultConfig.NEXT_FREE_GACHA).ToString(CultureInfo.InvariantCulture);
                     if (EventOnFreeGacha != null)
                     {
                         EventOnFreeGacha();
@@ -140,7 +140,7 @@ namespace Stickman.Manager
                 {
                     mData.DailyFreeCasino = 0;
                     mData.NextFreeCasino =
-                        SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(240).ToString(CultureInfo.InvariantCulture);
+                        SingletonMono<TimeServer>.instance.CurrentDateTime.AddMinutes(GameDefaultConfig.FreeSpinTime).ToString(CultureInfo.InvariantCulture);
                     if (EventOnFreeCasino != null)
                     {
                         EventOnFreeCasino();
@@ -168,7 +168,7 @@ namespace Stickman.Manager
             if (DateTime.UtcNow.DayOfYear != mData.CurrentDay)
             {
                 mData.CurrentDay = DateTime.UtcNow.DayOfYear;
-                mData.RemainDiamondAds = 5;
+                mData.RemainDiamondAds = GameDefaultConfig.MaxDiamondAds;
                 mData.DailyItemRemain = new List<int>();
                 for (int i = 0; i < Singleton<HeroesManager>.instance.MaxHero; i++)
                 {

@@ -242,15 +242,15 @@ namespace Stickman.Manager
                         // And convert to the design template later
                         if (templateEffect.Amount != null)
                         {
-                            e.Amount = UnityEngine.Random.Range(0, 10000) + 1;
+                            e.Amount = UnityEngine.Random.Range(0, GameDefaultConfig.EquipmentRandomRange) + 1;
                         }
                         if (templateEffect.Percentage != null)
                         {
-                            e.Percentage = UnityEngine.Random.Range(0, 10000) + 1;
+                            e.Percentage = UnityEngine.Random.Range(0, GameDefaultConfig.EquipmentRandomRange) + 1;
                         }
                         if (templateEffect.Duration != null)
                         {
-                            e.Duration = UnityEngine.Random.Range(0, 10000) + 1;
+                            e.Duration = UnityEngine.Random.Range(0, GameDefaultConfig.EquipmentRandomRange) + 1;
                         }
                         itemData.Effects.Add(e);
 

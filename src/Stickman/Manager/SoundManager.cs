@@ -41,9 +41,9 @@ namespace Stickman.Manager
             {
                 DataCache[GameDefaultConfig.Sound_Music_Normal[i]] = ResourceManager.Load<AudioClip>(GameDefaultConfig.Sound_Music_Normal[i]);
             }
-            DataCache["Assets/App/Dlc/HD/Common/Sound/SFX/CollectCoin.mp3"] = ResourceManager.Load<AudioClip>("Assets/App/Dlc/HD/Common/Sound/SFX/CollectCoin.mp3");
-            DataCache["Assets/App/Dlc/HD/Common/Sound/SFX/HeroEvolution.mp3"] = ResourceManager.Load<AudioClip>("Assets/App/Dlc/HD/Common/Sound/SFX/HeroEvolution.mp3");
-            DataCache["Assets/App/Dlc/HD/Common/Sound/SFX/HeroSpawn.mp3"] = ResourceManager.Load<AudioClip>("Assets/App/Dlc/HD/Common/Sound/SFX/HeroSpawn.mp3");
+            DataCache[GameDefaultConfig.Sound_Sfx_CollectCoin] = ResourceManager.Load<AudioClip>(GameDefaultConfig.Sound_Sfx_CollectCoin);
+            DataCache[GameDefaultConfig.Sound_Sfx_Evol] = ResourceManager.Load<AudioClip>(GameDefaultConfig.Sound_Sfx_Evol);
+            DataCache[GameDefaultConfig.Sound_Sfx_Reborn] = ResourceManager.Load<AudioClip>(GameDefaultConfig.Sound_Sfx_Reborn);
         }
 
 

@@ -85,7 +85,7 @@ namespace Stickman.Manager
                 mEnemies[0].mCharacterGraphic.GetComponent<MiniBossAppearFX>().StartEffect();
             }
 
-            SingletonMono<SoundManager>.instance.PlaySFX(isBossWave ? "Assets/App/Dlc/HD/Common/Sound/SFX/Boss_Appear.mp3" : GameDefaultConfig.Sound_Sfx_MonsterAppear[Random.Range(0,GameDefaultConfig.Sound_Sfx_MonsterAppear.Length)]);
+            SingletonMono<SoundManager>.instance.PlaySFX(isBossWave ? GameDefaultConfig.Sound_Sfx_BossAppear : GameDefaultConfig.Sound_Sfx_MonsterAppear[Random.Range(0,GameDefaultConfig.Sound_Sfx_MonsterAppear.Length)]);
 
             // Both ratios start full for each new wave until UpdateBossInfo reports real values.
             mCurrentBossHPRatio = 1;
@@ -241,7 +241,7 @@ namespace Stickman.Manager
                 goldValue *= (BigInteger)(2 + Stickman.UI.BoosterUpgradeTemplate.GetBoosterGoldBonus(SingletonMono<GameDataManager>.instance.GetBoosterGoldLevel()) / 100.0f);
             }
 
-            SingletonMono<SoundManager>.instance.PlaySFX(isBoss ? "Assets/App/Dlc/HD/Common/Sound/SFX/Boss_Death.mp3" : "Assets/App/Dlc/HD/Common/Sound/SFX/MonsterDeath.mp3");
+            SingletonMono<SoundManager>.instance.PlaySFX(isBoss ? GameDefaultConfig.Sound_Sfx_BossDeath : GameDefaultConfig.Sound_Sfx_MonsterDeath);
 
             // The gold is split evenly over the remaining rolls, with at least 1 per coin. For
             // example, 10 gold over 3 rolls drops 3, 3 and 4. The loop stops early once the gold
