@@ -62,8 +62,7 @@ namespace Stickman.Manager
             }
 
             // This resets each frame, and the pause, focus and quit handlers only ever set it to
-            // true when it is already true. Within the shown code it never ends up true outside
-            // this line.
+            // true when it is already true, so it never ends up true.
             mSaveInInterrupt = false;
             // The autosave interval is counted in scaled frame time. TriggerSave resets the
             // counter to AUTO_SAVE, so saves land roughly every 300 seconds of running time.
