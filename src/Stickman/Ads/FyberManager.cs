@@ -27,7 +27,7 @@ namespace Stickman.Ads
 			appID = "YOUR_FYBER_APP_ID";
 			securityToken = "YOUR_FYBER_SECURITY_TOKEN";
 
-			Settings initSettings = Fyber.With(appID).WithSecurityToken(securityToken).Start();
+			Fyber.With(appID).WithSecurityToken(securityToken).Start();
 
 			if (AutoRequestVideo)
 				SingletonMono<AdsManager>.instance.StartCoroutine(CRAutoRequestVideo());

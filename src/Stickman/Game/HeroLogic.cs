@@ -384,7 +384,7 @@ namespace Stickman.Game
             // achievements read them.
             UpdateCurrentInfo();
 
-            Singleton<AchievementManager>.instance.AchievementSet((int)eAchievementItem.LEVEL, Singleton<HeroesManager>.instance.AllHeroesLevel());
+            Singleton<AchievementManager>.instance.AchievementSet((int)eAchievementItem.LEVEL, Singleton<HeroesManager>.instance.GetTotalHeroLevel());
             SingletonMono<GameDataManager>.instance.TriggerSave();
             UpdatePassiveSkill();
             if (EventOnLevelUp != null)

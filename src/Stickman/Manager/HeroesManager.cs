@@ -146,7 +146,7 @@ namespace Stickman.Manager
                 SingletonMono<GameDataManager>.instance.StarterPack1Time = "-1";
             }
 
-            AchievementManager.instance.AchievementSet(AchievementType.HeroLevel, HeroesManager.instance.AllHeroesLevel());
+            AchievementManager.instance.AchievementSet(AchievementType.HeroLevel, HeroesManager.instance.GetTotalHeroLevel());
             // The evolution achievement counts from 1, so a best evolution level of 0 is reported
             // as 1.
             AchievementManager.instance.AchievementSet(AchievementType.EvolutionLevel, (currentEvolutionLevel + 1));
@@ -420,15 +420,6 @@ namespace Stickman.Manager
         }
         #endregion
 
-        public int AllHeroesLevel()
-        {
-            int val = 0;
-            foreach (KeyValuePair<int, HeroLogic> hero in mHeroes)
-            {
-                val += hero.Value.CharacterStat.Level;
-            }
-            return val;
-        }
         public int GetAllHeroesEvolutionLevel()
         {
             int val = 0;
