@@ -103,7 +103,7 @@ namespace Stickman.UI
             mUIAchievements[id].AchievementNameText.text = string.Format(config.Description, requirement);
             // Progress is clamped to 1 so overshooting the requirement never overfills the bar.
             // Example: 150/100 gives 1.
-            mUIAchievements[id].SetFillAmount(Mathf.Min(1f, (float)((double)data.CurrentPoint / (double)requirement)));
+            mUIAchievements[id].SetFillAmount(Mathf.Min(1f, (float)((double)data.CurrentPoint / requirement)));
             mUIAchievements[id].ProcessText.text = string.Format("{0}/{1}", data.CurrentPoint, requirement);
             if (rewardType == eAchievementRewardType.CritDmgBuff)
             {

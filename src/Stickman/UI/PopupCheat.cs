@@ -92,7 +92,7 @@ namespace Stickman.UI
 
         private void AddCheat(string name, voidGameojectFunction callback)
         {
-            GameObject button = GameObject.Instantiate(ButtonPrefab) as GameObject;
+            GameObject button = GameObject.Instantiate(ButtonPrefab);
             // After reparenting, the scale can change, so it is reset to 1 to keep the prefab's
             // size in the list.
             button.transform.SetParent(ScrollObj.transform);
