@@ -2,6 +2,7 @@ using DG.Tweening;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using Stickman.Config;
 using Stickman.Manager;
 using AFramework;
 using Stickman.UI;
@@ -206,7 +207,7 @@ namespace Stickman.Game
         {
             yield return new WaitForSeconds(3);
             var popup = PopUpManager.instance.PushPopup("PopupDiamondBuff") as PopupTriggerBuff;
-            popup.Init(LocalizationManager.instance.GetLocalizedValue("TXT_REVIVE_QUESTION"), LocalizationManager.instance.GetLocalizedValue("TXT_REVIVE_DES"), -1, delegate (bool result)
+            popup.Init(LocalizationManager.instance.GetLocalizedValue("TXT_REVIVE_QUESTION"), LocalizationManager.instance.GetLocalizedValue("TXT_REVIVE_DES"), GameDefaultConfig.RevivePrice, delegate (bool result)
             {
                 // The popup callbacks act on the first enemy in the wave instead of this instance.
                 WavesManager.instance.mEnemies[0].OnAcceptPopupRevive();

@@ -101,10 +101,10 @@ namespace Stickman.Game
 			// Adding zero likely triggers the currency update so the HUD shows the loaded values.
 			GameDataManager.instance.AddGold(0);
 			GameDataManager.instance.AddDiamond(0);
-			DropItemLogic.Init(40);
-			TimeEffect.Init(3);
-			BattleHUD_HeroInfo.InitLevelUpPool(5);
-			FloatingText.InitCache(20);
+			DropItemLogic.Init(GameDefaultConfig.DropItemPool);
+			TimeEffect.Init(GameDefaultConfig.InstantKillPool);
+			BattleHUD_HeroInfo.InitLevelUpPool(GameDefaultConfig.LevelUpTextPool);
+			FloatingText.InitCache(GameDefaultConfig.FloatingTextPool);
 			PopupMapProcess.TryEarnReward(false);
 			return true;
 		}
