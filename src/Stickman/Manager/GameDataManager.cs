@@ -171,7 +171,7 @@ namespace Stickman.Manager
                 mData.DailyItemRemain = new List<int>();
                 for (int i = 0; i < Singleton<HeroesManager>.instance.MaxHero; i++)
                 {
-                    mData.DailyItemRemain.Add(3);
+                    mData.DailyItemRemain.Add(GameDefaultConfig.MaxDaily);
                 }
 
                 if (EventOnNewDay != null)
@@ -844,7 +844,7 @@ namespace Stickman.Manager
             }
             // Each purchase extends the remaining time instead of resetting it. Double gold adds
             // 3600 seconds and auto adds 600 seconds.
-            mData.DoubleGoldBuffTime += 3600;
+            mData.DoubleGoldBuffTime += GameDefaultConfig.DoubleGoldBuff_Cooldown;
             if (EventOnDiamondBuffTrigger != null)
             {
                 EventOnDiamondBuffTrigger();
@@ -862,7 +862,7 @@ namespace Stickman.Manager
             {
                 mData.AutoBuffTime = 0;
             }
-            mData.AutoBuffTime += 600;
+            mData.AutoBuffTime += GameDefaultConfig.AutoBuff_Cooldown;
             if (EventOnDiamondBuffTrigger != null)
             {
                 EventOnDiamondBuffTrigger();
