@@ -1,4 +1,5 @@
 using AFramework;
+using Stickman;
 using Stickman.Game;
 using UnityEngine;
 
@@ -13,21 +14,21 @@ public class UITapTutorial : ManualSingletonMono<UITapTutorial> {
     {
         // A cutscene or any other tutorial hides the hint and restarts the idle count.
         if(CutSceneManager.instance.IsOnCutScene 
-            || (TutorialManager.instance.OnTutorial && !TutorialManager.instance.IsOnTutorial(0)))
+            || (TutorialManager.instance.OnTutorial && !TutorialManager.instance.IsOnTutorial((int)TutorialName.First)))
         {
             TapAnimation.SetActive(false);
             Timer = 0;
             return;
         }
 
-        if(!TutorialManager.instance.IsCompleteTutorial(0) && !TutorialManager.instance.IsOnTutorial(0))
+        if(!TutorialManager.instance.IsCompleteTutorial((int)TutorialName.First) && !TutorialManager.instance.IsOnTutorial((int)TutorialName.First))
         {
             return;
         }
 
         // During tutorial 0 the effect pulses every second at once, while TapAnimation stays
         // hidden.
-        if(TutorialManager.instance.IsOnTutorial(0))
+        if(TutorialManager.instance.IsOnTutorial((int)TutorialName.First))
         {
             Timer = 10;
         }
@@ -36,7 +37,7 @@ public class UITapTutorial : ManualSingletonMono<UITapTutorial> {
         // After tutorial 0, the hint returns after 10 seconds without a UserTap.
         if(Timer >= 10)
         {
-            TapAnimation.SetActive(!TutorialManager.instance.IsOnTutorial(0));
+            TapAnimation.SetActive(!TutorialManager.instance.IsOnTutorial((int)TutorialName.First));
             TapEfxTimer += Time.deltaTime;
             if(TapEfxTimer >= 1)
             {

@@ -51,7 +51,7 @@ namespace Stickman.UI
 			if (SingletonMono<TutorialManager>.instance.IsCompleteTutorial(16) && goldLevel < GoldBonus.Length)
 				return true;
 
-			if (SingletonMono<TutorialManager>.instance.IsCompleteTutorial(6) && fairyLevel < FairyBonus.Length)
+			if (SingletonMono<TutorialManager>.instance.IsCompleteTutorial((int)ETutorial.Click_Fairy) && fairyLevel < FairyBonus.Length)
 				return true;
 
 			return false;
@@ -83,7 +83,7 @@ namespace Stickman.UI
 						break;
 					case eBoosterType.Fairy:
 						level = SingletonMono<GameDataManager>.instance.GetBoosterFairyLevel()+1;
-						if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(6))
+						if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial((int)ETutorial.Click_Fairy))
 							return;
 						if (level >= BoosterUpgradeTemplate.FairyBonus.Length)
 							return;
@@ -205,7 +205,7 @@ namespace Stickman.UI
 					break;
 				case eBoosterType.Fairy:
 					level = SingletonMono<GameDataManager>.instance.GetBoosterFairyLevel()+1;
-					if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial(6))
+					if (!SingletonMono<TutorialManager>.instance.IsCompleteTutorial((int)ETutorial.Click_Fairy))
 					{
 						gameObject.SetActive(false);
 						return;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using AFramework;
+using Stickman.Config;
 using Stickman.Manager;
 
 namespace Stickman.UI
@@ -41,8 +42,8 @@ namespace Stickman.UI
                     mDescriptionText = "TXT_GOLDBUFF_DES";
                     // Full length in seconds, 3600 here; it scales the fill and the popup shows it
                     // in minutes.
-                    mTime = 3600;
-                    mPrice = -1;
+                    mTime = GameDefaultConfig.DoubleGoldBuff_Cooldown;
+                    mPrice = GameDefaultConfig.DoubleGoldBuff_Price;
 
                     mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondBuff_DoubleGoldRemainTime;
                     mBuffTrigger = SingletonMono<GameDataManager>.instance.DiamondBuff_DoubleGold;
@@ -51,8 +52,8 @@ namespace Stickman.UI
                 case eDiamondBuffType.Auto:
                     mTitleText = "TXT_AUTOBUFF_CONFIRM";
                     mDescriptionText = "TXT_AUTOBUFF_DES";
-                    mTime = 600;
-                    mPrice = -1;
+                    mTime = GameDefaultConfig.AutoBuff_Cooldown;
+                    mPrice = GameDefaultConfig.AutoBuff_Price;
 
                     mSkillRemainTime = SingletonMono<GameDataManager>.instance.GetDiamondBuff_AutoRemainTime;
                     mBuffTrigger = SingletonMono<GameDataManager>.instance.DiamondBuff_Auto;

@@ -1,4 +1,5 @@
 using AFramework;
+using Stickman.Config;
 using Stickman.Manager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,12 +36,12 @@ namespace Stickman.UI
             {
                 case eDiamondSkillType.GoldRain:
                     // Displayed price only; the button always triggers with false.
-                    PriceText.text = 20.ToString();
+                    PriceText.text = GameDefaultConfig.GoldRain_Price.ToString();
                     mSkillFreeTime = SingletonMono<GameDataManager>.instance.GetDiamondSkill_GoldRainFreeTime;
                     mSkillTrigger = SingletonMono<GameDataManager>.instance.DiamondSkill_GoldRain;
                     break;
                 case eDiamondSkillType.InstantKill:
-                    PriceText.text = 40.ToString();
+                    PriceText.text = GameDefaultConfig.InstantKill_Price.ToString();
                     mSkillFreeTime = SingletonMono<GameDataManager>.instance.GetDiamondSkill_InstantKillFreeTime;
                     mSkillTrigger = SingletonMono<GameDataManager>.instance.DiamondSkill_InstantKill;
                     break;

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using AFramework;
 using AFramework.UI;
 using Stickman.Ads;
+using Stickman.Config;
 using Stickman.Manager;
 
 namespace Stickman.UI
@@ -51,7 +52,7 @@ namespace Stickman.UI
 		{
 			if (error == AdsManager.AdsVideoEndError.None)
 			{
-				SingletonMono<GameDataManager>.instance.AddDiamond(40);
+				SingletonMono<GameDataManager>.instance.AddDiamond(GameDefaultConfig.DiamondAdsReward);
 				// Decremented only after a completed video, so failed videos use no allowance.
 				SingletonMono<GameDataManager>.instance.DiamondAdsRemain--;
 				

@@ -76,7 +76,7 @@ namespace Stickman.UI
         public LocalizedText FreeCountDown;
         /// <summary>
         /// Spin length is a whole number of full strip lengths drawn from [Scroll_Min, Scroll_Max),
-        /// so 7 to 9 turns; Scroll_Max also serves as the gem price.
+        /// so 7 to 9 turns.
         /// </summary>
         public const int Scroll_Min = 7;
         public const int Scroll_Max = 10;
@@ -112,7 +112,7 @@ namespace Stickman.UI
             BuyButton.onClick.AddListener(() => {
                 if (mIsSpinning) return;
 
-                if (GameDataManager.instance.UseDiamond(Scroll_Max))
+                if (GameDataManager.instance.UseDiamond(GameDefaultConfig.CasinoPrice))
                 {
                     RequestSpin();
 
@@ -174,7 +174,7 @@ namespace Stickman.UI
                 }
             }
 
-            PriceText.text = Scroll_Max.ToString();
+            PriceText.text = GameDefaultConfig.CasinoPrice.ToString();
         }
 
         private void OnDisable()

@@ -1,5 +1,6 @@
 using AFramework;
 using Stickman.Ads;
+using Stickman.Config;
 using Stickman.Manager;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,7 +63,7 @@ namespace Stickman.UI
         private void Start()
         {
             // Must match the amount passed to UseDiamond below.
-            PriceText.text = 10.ToString();
+            PriceText.text = GameDefaultConfig.EnhanceRewardPrice.ToString();
             SkipButton.onClick.RemoveAllListeners();
             SkipButton.onClick.AddListener(() =>
             {
@@ -72,7 +73,7 @@ namespace Stickman.UI
             BuyButton.onClick.RemoveAllListeners();
             BuyButton.onClick.AddListener(() =>
             {
-                if (GameDataManager.instance.UseDiamond(10))
+                if (GameDataManager.instance.UseDiamond(GameDefaultConfig.EnhanceRewardPrice))
                 {
                     ClaimReward(mEnhanceReward);
                 }
