@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using FyberPlugin;
+using Stickman.Config;
 
 namespace Stickman.Game
 {
@@ -140,7 +141,7 @@ namespace Stickman.Game
 						}	
 						else
 						{
-							mTrailPrefab[i] = ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + paths[i]);
+							mTrailPrefab[i] = ResourceManager.Load<GameObject>(GameDefaultConfig.AssetBundles_Prefix + paths[i]);
 						}
 					}
 				}
@@ -159,7 +160,7 @@ namespace Stickman.Game
 						}	
 						else
 						{
-							mOnHitFxPrefab[i] = ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + fx_paths[i]);
+							mOnHitFxPrefab[i] = ResourceManager.Load<GameObject>(GameDefaultConfig.AssetBundles_Prefix + fx_paths[i]);
 						}
 					}
 				}

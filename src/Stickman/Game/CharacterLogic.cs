@@ -733,7 +733,7 @@ namespace Stickman.Game
             if (parent != null) {
                 // Effect prefabs are always loaded from the HD DLC folder; Position and Scale need
                 // at least three entries when they are not empty.
-                var newFx = UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + fxInfo.PrefabPath),
+                var newFx = UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>(GameDefaultConfig.AssetBundles_Prefix + fxInfo.PrefabPath),
                             newPos, Quaternion.identity, parent);
 
                 if (fxInfo.Scale != null && fxInfo.Scale.Count > 0) {
@@ -741,7 +741,7 @@ namespace Stickman.Game
                 }
             }
             else {
-                UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/" + fxInfo.PrefabPath),
+                UnityEngine.Object.Instantiate<GameObject>(ResourceManager.Load<GameObject>(GameDefaultConfig.AssetBundles_Prefix + fxInfo.PrefabPath),
                             newPos, Quaternion.identity);
             }
         }

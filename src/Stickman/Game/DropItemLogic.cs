@@ -1,5 +1,6 @@
 using AFramework;
 using DG.Tweening;
+using Stickman.Config;
 using Stickman.Manager;
 using System;
 using UnityEngine;
@@ -129,7 +130,7 @@ namespace Stickman.Game
                             if (bSound)
                             {
                                 sLastSFXTime = currentTime;
-                                SingletonMono<SoundManager>.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/CollectCoin.mp3");
+                                SingletonMono<SoundManager>.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_CollectCoin);
                             }
 
                             // mRewardValue must be a boxed BigInteger for coins; a different boxed
@@ -144,7 +145,7 @@ namespace Stickman.Game
                             if (currentTime - sLastSFXTime > DROPITEM_SOUND_COOLDOWN_TIME)
                             {
                                 sLastSFXTime = currentTime;
-                                SingletonMono<SoundManager>.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/CollectCoin.mp3");
+                                SingletonMono<SoundManager>.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_CollectCoin);
                             }
 
                             // Diamonds need a boxed int.
@@ -159,7 +160,7 @@ namespace Stickman.Game
                             if (currentTime - sLastSFXTime > DROPITEM_SOUND_COOLDOWN_TIME)
                             {
                                 sLastSFXTime = currentTime;
-                                SingletonMono<SoundManager>.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/CollectCoin.mp3");
+                                SingletonMono<SoundManager>.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_CollectCoin);
                             }
 
                             break;

@@ -399,7 +399,7 @@ namespace Stickman.Game
                 mUpgradeEffect.transform.localPosition = new Vector3(0, 0, -0.2f);
             }
 
-            SingletonMono<SoundManager>.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/Upgrade.mp3");
+            SingletonMono<SoundManager>.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_Upgrade);
             SingletonMono<TrackingManager>.instance.TrackEvent(TrackType.CHARACTER_LEVELUP.ToString(), "Type", this.CharacterInfo.Name);
         }
 
@@ -584,7 +584,7 @@ namespace Stickman.Game
             mBoxCollider = mCharacterGraphic.GetComponent<BoxCollider2D>();
             InitEvolutionLevel();
 
-            SingletonMono<SoundManager>.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/HeroEvolution.mp3");
+            SingletonMono<SoundManager>.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_Evol);
 
 
             UpdateCurrentInfo();

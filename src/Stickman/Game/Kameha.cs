@@ -1,6 +1,7 @@
 using AFramework;
 using DG.Tweening;
 using Stickman.Game.Interface;
+using Stickman.Config;
 using Stickman.Manager;
 using UnityEngine;
 
@@ -50,7 +51,7 @@ namespace Stickman.Game
             // at 75 units per second.
             Vector3[] path = { EndPoint.position, new Vector3(20, mTargetPos.y, mTargetPos.z)};
             EndPoint.DOPath(path, ((Vector2)path[0] - (Vector2)path[1]).magnitude / 75f).SetEase(Ease.Linear).OnComplete(OnHitTarget);
-            SoundManager.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/kame.wav");
+            SoundManager.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_KameBlast);
         }
 
         private void Update()

@@ -2,6 +2,7 @@ using UnityEngine;
 using AFramework;
 using DG.Tweening;
 using Stickman.Game.Interface;
+using Stickman.Config;
 using Stickman.Manager;
 
 namespace Stickman.Game
@@ -42,7 +43,7 @@ namespace Stickman.Game
             string skillPath = mStat.BulletPrefabPath;
             if (mOwner is HeroLogic)
             {
-                skillPath = "Assets/App/Dlc/HD/" + mStat.BulletPrefabPath;
+                skillPath = GameDefaultConfig.AssetBundles_Prefix + mStat.BulletPrefabPath;
             }
             var bullet = Object.Instantiate(ResourceManager.Load<GameObject>(skillPath)).GetComponent<Kameha>();
             Vector3 spawnPos = Vector3.zero;

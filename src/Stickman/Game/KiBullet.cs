@@ -25,7 +25,7 @@ namespace Stickman.Game
             mDamage = _dmg;
             mTargets = _targets;
             Execute();
-            SoundManager.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/ki_blast.wav");
+            SoundManager.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_KiBlast);
         }
 
         protected virtual void Execute()
@@ -54,7 +54,7 @@ namespace Stickman.Game
             // at Speed 8 takes 2 seconds.
             transform.DOPath(path, ((Vector2)endPos - (Vector2)startPos).magnitude / Speed).SetEase(Ease.Linear).OnComplete(DealDamage);
 
-            var particle = Instantiate(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Effect/Goku/Effect/KI_FIRE_YELLOW.prefab"));
+            var particle = Instantiate(ResourceManager.Load<GameObject>(GameDefaultConfig.KiFireEffect));
             var particleTs = particle.transform;
             particleTs.position = transform.position;
             particleTs.localScale = Vector3.Scale(particleTs.localScale, scale);
@@ -75,9 +75,9 @@ namespace Stickman.Game
                 }
             }
 
-            Instantiate(ResourceManager.Load<GameObject>("Assets/App/Dlc/HD/Common/Effect/Goku/Effect/KI_EXPLOSION_BLUE.prefab"))
+            Instantiate(ResourceManager.Load<GameObject>(GameDefaultConfig.KiExploseEffect))
                 .transform.position = transform.position;
-            SoundManager.instance.PlaySFX("Assets/App/Dlc/HD/Common/Sound/SFX/ki_blast_explosion.wav");
+            SoundManager.instance.PlaySFX(GameDefaultConfig.Sound_Sfx_KiHit);
 
             Destroy(gameObject);
         }
