@@ -527,7 +527,7 @@ namespace Stickman.UI
                 // there.
                 if (realId >= totalEquipment.Count)
                 {
-                    EquipButton[i].OpenPopupButton.image.sprite =ResourceManager.Load<Sprite>("Assets/App/Dlc/HD/Common/UI/Image/MenuData/Equip/Borderequipement.png");
+                    EquipButton[i].OpenPopupButton.image.sprite =ResourceManager.Load<Sprite>(GameDefaultConfig.EquipmentBackgroundDefault);
                     EquipButton[i].EquipmentIcon.gameObject.SetActive(false);
                     EquipButton[i].EquipedIcon.gameObject.SetActive(false);
                     EquipButton[i].NoticeIcon.gameObject.SetActive(false);
@@ -566,7 +566,7 @@ namespace Stickman.UI
                 {
                     EquippedButton[i].EquipmentIcon.gameObject.SetActive(false);
                     EquippedButton[i].LockIcon.gameObject.SetActive(true);
-                    EquippedButton[i].OpenPopupButton.image.sprite = ResourceManager.Load<Sprite>("Assets/App/Dlc/HD/Common/UI/Image/MenuData/Equip/Borderequipement.png");
+                    EquippedButton[i].OpenPopupButton.image.sprite = ResourceManager.Load<Sprite>(GameDefaultConfig.EquipmentBackgroundDefault);
                 }
                 else
                 {
@@ -574,7 +574,7 @@ namespace Stickman.UI
                     if (i >= equippedId.Count)
                     {
                         EquippedButton[i].EquipmentIcon.gameObject.SetActive(false);
-                        EquippedButton[i].OpenPopupButton.image.sprite = ResourceManager.Load<Sprite>("Assets/App/Dlc/HD/Common/UI/Image/MenuData/Equip/Borderequipement.png");
+                        EquippedButton[i].OpenPopupButton.image.sprite = ResourceManager.Load<Sprite>(GameDefaultConfig.EquipmentBackgroundDefault);
                     }
                     else
                     {
