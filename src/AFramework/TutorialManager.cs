@@ -348,12 +348,12 @@ namespace AFramework
                     Vector2 bottomleft = UIManager.instance.ViewportToUICanvasPos(new Vector2(step.area[0], step.area[1]));
                     Vector2 topright = UIManager.instance.ViewportToUICanvasPos(new Vector2(step.area[2], step.area[3]));
 
-                    mMask.GetComponent<RectTransform>().localPosition = (topright + bottomleft) / 2;
-                    mMask.GetComponent<RectTransform>().sizeDelta = topright - bottomleft;
+                    mMask.localPosition = (topright + bottomleft) / 2;
+                    mMask.sizeDelta = topright - bottomleft;
                     // The rect is recentred at the mask's local position so it lies in the same
                     // space as the touch test.
-                    mCanvasTouchRect = mMask.GetComponent<RectTransform>().rect;
-                    mCanvasTouchRect.center = mMask.GetComponent<RectTransform>().localPosition;
+                    mCanvasTouchRect = mMask.rect;
+                    mCanvasTouchRect.center = mMask.localPosition;
 
                     mTapAnimation.SetActive(step.show_hand);
                     mTapAnimation.transform.position = mMask.transform.position;
@@ -550,8 +550,8 @@ namespace AFramework
                 masktargetPos.x += buttonRect.center.x * button.transform.lossyScale.x;
                 masktargetPos.y += buttonRect.center.y * button.transform.lossyScale.y;
 
-                mMask.GetComponent<RectTransform>().position = masktargetPos;
-                mMask.GetComponent<RectTransform>().sizeDelta = maskSize;
+                mMask.position = masktargetPos;
+                mMask.sizeDelta = maskSize;
 
                 mTapAnimation.transform.position = masktargetPos;
             }
@@ -562,8 +562,8 @@ namespace AFramework
                 masktargetPos = UIManager.instance.WorldToUICanvasPos(box.transform.position + new Vector3(box.offset.x * box.transform.lossyScale.x, box.offset.y * box.transform.lossyScale.y, 0));
                 maskSize = UIManager.instance.WorldToUICanvasSize(new Vector2(box.size.x * box.transform.lossyScale.x, box.size.y * box.transform.lossyScale.y));
 
-                mMask.GetComponent<RectTransform>().localPosition = masktargetPos;
-                mMask.GetComponent<RectTransform>().sizeDelta = maskSize;
+                mMask.localPosition = masktargetPos;
+                mMask.sizeDelta = maskSize;
 
                 mTapAnimation.transform.localPosition = masktargetPos;
 
